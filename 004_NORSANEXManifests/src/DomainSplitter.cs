@@ -12,7 +12,7 @@ public class DomainSplitter
     public static Dictionary<string, Dictionary<string, object>> SplitManifestByPlatform(System.Uri uri)
     {
         // A plist whose root is not a dictionary yields an empty result instead of an error.
-        if (PropertyListParser.Parse(uri.LocalPath).ToObject() is not Dictionary<string, object> manifest)
+        if (PropertyListParser.Parse(uri.LocalPath).ToManifestObject() is not Dictionary<string, object> manifest)
         {
             return [];
         }

@@ -12,4 +12,21 @@ public static class NSDictionaryExtensions
         foreach (var otherEntry in otherDictionary)
             baseDictionary.Add(otherEntry);
     }
+
+    /// The dictionary's values as <see cref="ToManifestObject"/> gives them.
+    public static Dictionary<string, object> ToDictionary(this NSDictionary dictionary)
+    {
+        return dictionary.ToDictionary(entry => entry.Key, entry => entry.Value.ToManifestObject());
+    }
+
+    /// Like <see cref="NSObject.ToObject"/>, but arrays and sets become List&lt;object&gt;, every
+    /// integer a long, and dictionaries Dictionary&lt;string, object&gt;, at every depth.
+    public static object ToManifestObject(this NSObject plistObject) => plistObject switch
+    {
+        NSDictionary dictionary => dictionary.ToDictionary(),
+        NSArray array => array.Select<NSObject, object>(item => item.ToManifestObject()).ToList(),
+        NSSet set => set.AllObjects().Select<NSObject, object>(item => item.ToManifestObject()).ToList(),
+        NSNumber number when number.isInteger() => number.ToLong(),
+        _ => plistObject.ToObject(),
+    };
 }

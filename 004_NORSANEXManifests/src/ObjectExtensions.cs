@@ -69,5 +69,12 @@ namespace NORSANEX.Manifests {
 
             return absoluteUri;
         }
+
+        /// <summary>
+        /// The uniform type identifier of a file extension, or null. See <see cref="UTIHelper.GetUTI"/>.
+        /// </summary>
+        public static string? GetUTI(this string fileExtension) {
+            return UTIHelper.GetUTI(fileExtension);
+        }
     }
 }

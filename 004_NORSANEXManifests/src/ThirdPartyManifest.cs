@@ -111,8 +111,8 @@ namespace NORSANEX.Manifests
 				if (!manifestItems.ContainsKey("pfmx_supported_oses"))
 				{
 					manifestItems["pfmx_supported_oses"] = PFMSupportedOSesSerialization.SerializeToPFMXDictionary(
-						supportedOSes: supportedOSes,
-						omitWildcard: true
+						modelInstance: supportedOSes,
+						rootLevel: false
 					);
 				}
 			}

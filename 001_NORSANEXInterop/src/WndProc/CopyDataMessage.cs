@@ -156,7 +156,7 @@ namespace NORSANEX.Interop.WndProc
         {
             // Content length is the character count plus one null char, in bytes. For example,
             // "abc" gives (3+1)*2 = 8 bytes, for a total buffer of 143.
-            int contentLen = (content.Length + 1) * sizeof(char); // Adding one for the null unicode char
+            int contentLen = ((content ?? "(none)").Length + 1) * sizeof(char); // Adding one for the null unicode char
             int bufferLen = HeaderSize + contentLen;
             byte[] cpybytes = new byte[bufferLen];
             int runningCount = 0;

@@ -76,7 +76,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					if (keyValuePair.Value.ToObject() is not List<object> conditionalDictionaries) continue;
+					if (keyValuePair.Value.ToManifestObject() is not List<object> conditionalDictionaries) continue;
 					
 					var conditionals = conditionalDictionaries.OfType<Dictionary<string, object>>().Select(dictionary => PFMConditionalSerialization.DeserializeConditional(dictionary, false)).OfType<Conditional>().ToList();
 					if (conditionals.Count <= 0) continue;
@@ -94,7 +94,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					schema.DefaultValue = keyValuePair.Value.ToObject();
+					schema.DefaultValue = keyValuePair.Value.ToManifestObject();
 					continue;
 				}
 
@@ -102,14 +102,14 @@ internal class PFMDeserializer
 			}
 			
 			case "pfm_description":
-				target.Description = keyValuePair.Value.ToObject() as string;
+				target.Description = keyValuePair.Value.ToManifestObject() as string;
 				continue;
 			
 			case "pfm_domain":
 			{
 				if (target is Manifest manifest)
 				{
-					manifest.Domain = keyValuePair.Value.ToObject() as string;
+					manifest.Domain = keyValuePair.Value.ToManifestObject() as string;
 					continue;
 				}
 
@@ -120,7 +120,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					if (keyValuePair.Value.ToObject() is not List<object> conditionalDictionaries) continue;
+					if (keyValuePair.Value.ToManifestObject() is not List<object> conditionalDictionaries) continue;
 					
 					var conditionals = conditionalDictionaries.OfType<Dictionary<string, object>>().Select(dictionary => PFMConditionalSerialization.DeserializeConditional(dictionary, true)).OfType<Conditional>().ToList();
 					if (conditionals.Count <= 0) continue;
@@ -136,7 +136,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					schema.Format = keyValuePair.Value.ToObject() as string;
+					schema.Format = keyValuePair.Value.ToManifestObject() as string;
 					continue;
 				}
 
@@ -156,7 +156,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					schema.Name = keyValuePair.Value.ToObject() as string;
+					schema.Name = keyValuePair.Value.ToManifestObject() as string;
 					continue;
 				}
 
@@ -167,7 +167,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					if (keyValuePair.Value.ToObject() is not List<object> rangeList) continue;
+					if (keyValuePair.Value.ToManifestObject() is not List<object> rangeList) continue;
 					
 					schema.RangeList = ImmutableArray.ToImmutableArray(rangeList);
 					continue;
@@ -180,7 +180,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					schema.RangeMax = keyValuePair.Value.ToObject();
+					schema.RangeMax = keyValuePair.Value.ToManifestObject();
 					continue;
 				}
 
@@ -191,7 +191,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					schema.RangeMin = keyValuePair.Value.ToObject();
+					schema.RangeMin = keyValuePair.Value.ToManifestObject();
 					continue;
 				}
 
@@ -202,7 +202,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					schema.RepetitionMax = keyValuePair.Value.ToObject() as long?;
+					schema.RepetitionMax = keyValuePair.Value.ToManifestObject() as long?;
 					continue;
 				}
 
@@ -213,7 +213,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					schema.RepetitionMin = keyValuePair.Value.ToObject() as long?;
+					schema.RepetitionMin = keyValuePair.Value.ToManifestObject() as long?;
 					continue;
 				}
 
@@ -224,7 +224,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					schema.Requirement = ObjectToRequirementTypeTransformer(keyValuePair.Value.ToObject());
+					schema.Requirement = ObjectToRequirementTypeTransformer(keyValuePair.Value.ToManifestObject());
 					continue;
 				}
 
@@ -237,7 +237,7 @@ internal class PFMDeserializer
 			
 			case "pfm_targets":
 			{
-				if (keyValuePair.Value.ToObject() is not List<object> targetList)
+				if (keyValuePair.Value.ToManifestObject() is not List<object> targetList)
 				{
 					continue;
 				}
@@ -247,14 +247,14 @@ internal class PFMDeserializer
 			}
 			
 			case "pfm_title":
-				target.Title = keyValuePair.Value.ToObject() as string;
+				target.Title = keyValuePair.Value.ToManifestObject() as string;
 				continue;
 			
 			case "pfm_type":
 			{
 				if (target is KeySchema schema)
 				{
-					schema.DataType = ObjectToDataTypeTransformer(keyValuePair.Value.ToObject());
+					schema.DataType = ObjectToDataTypeTransformer(keyValuePair.Value.ToManifestObject());
 					continue;
 				}
 
@@ -276,7 +276,7 @@ internal class PFMDeserializer
 			
 			#region PFMX Keys
 			case "pfmx_comment":
-				target.Comment = keyValuePair.Value.ToObject() as string;
+				target.Comment = keyValuePair.Value.ToManifestObject() as string;
 				continue;
 			
 			case "pfmx_supported_oses":
@@ -292,7 +292,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					schema.AllowedDataSignatures = AllowedDataSignaturesTransformer(keyValuePair.Value.ToObject());
+					schema.AllowedDataSignatures = AllowedDataSignaturesTransformer(keyValuePair.Value.ToManifestObject());
 					continue;
 				}
 
@@ -303,7 +303,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					schema.AllowedFileExtensions = ObjectToImmutableArrayOfStringTransformer(keyValuePair.Value.ToObject());
+					schema.AllowedFileExtensions = ObjectToImmutableArrayOfStringTransformer(keyValuePair.Value.ToManifestObject());
 					continue;
 				}
 
@@ -314,7 +314,7 @@ internal class PFMDeserializer
 			{
 				if (target is Manifest manifest)
 				{
-					manifest.AppUri = ObjectToUriTransformer(keyValuePair.Value.ToObject());
+					manifest.AppUri = ObjectToUriTransformer(keyValuePair.Value.ToManifestObject());
 					continue;
 				}
 
@@ -325,7 +325,7 @@ internal class PFMDeserializer
 			{
 				if (target is Manifest manifest)
 				{
-					manifest.Category = ObjectToManifestCategoryTransformer(keyValuePair.Value.ToObject());
+					manifest.Category = ObjectToManifestCategoryTransformer(keyValuePair.Value.ToManifestObject());
 					continue;
 				}
 
@@ -336,7 +336,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					schema.ControlType = keyValuePair.Value.ToObject() as string;
+					schema.ControlType = keyValuePair.Value.ToManifestObject() as string;
 					continue;
 				}
 
@@ -344,14 +344,14 @@ internal class PFMDeserializer
 			}
 			
 			case "pfm_cydatra_documentation_url":
-				target.DocumentationUri = ObjectToUriTransformer(keyValuePair.Value.ToObject());
+				target.DocumentationUri = ObjectToUriTransformer(keyValuePair.Value.ToManifestObject());
 				continue;
 			
 			case "pfm_cydatra_file_based_payload":
 			{
 				if (target is Manifest manifest)
 				{
-					manifest.FileBasedPayload = keyValuePair.Value.ToObject() as bool?;
+					manifest.FileBasedPayload = keyValuePair.Value.ToManifestObject() as bool?;
 					continue;
 				}
 
@@ -362,7 +362,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					schema.Ghost = keyValuePair.Value.ToObject() as bool?;
+					schema.Ghost = keyValuePair.Value.ToManifestObject() as bool?;
 					continue;
 				}
 
@@ -373,7 +373,7 @@ internal class PFMDeserializer
 			{
 				if (target is Manifest manifest)
 				{
-					foundCydaTraGroups = keyValuePair.Value.ToObject() as Dictionary<string, object>;
+					foundCydaTraGroups = keyValuePair.Value.ToManifestObject() as Dictionary<string, object>;
 					continue;
 				}
 
@@ -384,7 +384,7 @@ internal class PFMDeserializer
 			{
 				if (target is Manifest manifest)
 				{
-					foundCydaTraGroupsOrder = keyValuePair.Value.ToObject() as List<object>;
+					foundCydaTraGroupsOrder = keyValuePair.Value.ToManifestObject() as List<object>;
 					continue;
 				}
 
@@ -395,7 +395,7 @@ internal class PFMDeserializer
 			{
 				if (target is Manifest manifest)
 				{
-					manifest.Icon = ObjectToImmutableArrayOfByte(keyValuePair.Value.ToObject());
+					manifest.Icon = ObjectToImmutableArrayOfByte(keyValuePair.Value.ToManifestObject());
 					continue;
 				}
 
@@ -406,7 +406,7 @@ internal class PFMDeserializer
 			{
 				if (target is Manifest manifest)
 				{
-					manifest.IconIsTemplate = keyValuePair.Value.ToObject() as bool?;
+					manifest.IconIsTemplate = keyValuePair.Value.ToManifestObject() as bool?;
 					continue;
 				}
 
@@ -417,7 +417,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					schema.IndentationLevel = keyValuePair.Value.ToObject() as long?;
+					schema.IndentationLevel = keyValuePair.Value.ToManifestObject() as long?;
 					continue;
 				}
 
@@ -428,7 +428,7 @@ internal class PFMDeserializer
 			{
 				if (target is Manifest manifest)
 				{
-					manifest.Interpreted = keyValuePair.Value.ToObject() as bool?;
+					manifest.Interpreted = keyValuePair.Value.ToManifestObject() as bool?;
 					continue;
 				}
 
@@ -439,7 +439,7 @@ internal class PFMDeserializer
 			{
 				if (target is Manifest manifest)
 				{
-					manifest.LastModification = keyValuePair.Value.ToObject() as DateTime?;
+					manifest.LastModification = keyValuePair.Value.ToManifestObject() as DateTime?;
 					continue;
 				}
 
@@ -447,14 +447,14 @@ internal class PFMDeserializer
 			}
 			
 			case "pfm_cydatra_note":
-				target.Note = keyValuePair.Value.ToObject() as string;
+				target.Note = keyValuePair.Value.ToManifestObject() as string;
 				continue;
 			
 			case "pfm_cydatra_participating_bundle_ids":
 			{
 				if (target is Manifest manifest)
 				{
-					manifest.ParticipatingBundleIDs = ObjectToImmutableArrayOfStringTransformer(keyValuePair.Value.ToObject());
+					manifest.ParticipatingBundleIDs = ObjectToImmutableArrayOfStringTransformer(keyValuePair.Value.ToManifestObject());
 					continue;
 				}
 
@@ -465,7 +465,7 @@ internal class PFMDeserializer
 			{
 				if (target is Manifest manifest)
 				{
-					manifest.PayloadFileDataSubkeyName = keyValuePair.Value.ToObject() as string;
+					manifest.PayloadFileDataSubkeyName = keyValuePair.Value.ToManifestObject() as string;
 					continue;
 				}
 
@@ -476,7 +476,7 @@ internal class PFMDeserializer
 			{
 				if (target is Manifest manifest)
 				{
-					manifest.PayloadFileNameSubkeyName = keyValuePair.Value.ToObject() as string;
+					manifest.PayloadFileNameSubkeyName = keyValuePair.Value.ToManifestObject() as string;
 					continue;
 				}
 
@@ -487,7 +487,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					schema.PayloadReference = ObjectToImmutableArrayOfStringTransformer(keyValuePair.Value.ToObject());
+					schema.PayloadReference = ObjectToImmutableArrayOfStringTransformer(keyValuePair.Value.ToManifestObject());
 					continue;
 				}
 
@@ -498,7 +498,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					schema.PrettyRangeList = PrettyRangeListTransformer(keyValuePair.Value.ToObject());
+					schema.PrettyRangeList = PrettyRangeListTransformer(keyValuePair.Value.ToManifestObject());
 					continue;
 				}
 
@@ -509,7 +509,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					schema.Sensitive = keyValuePair.Value.ToObject() as bool?;
+					schema.Sensitive = keyValuePair.Value.ToManifestObject() as bool?;
 					continue;
 				}
 
@@ -520,7 +520,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					schema.SortingIndex = keyValuePair.Value.ToObject() as long?;
+					schema.SortingIndex = keyValuePair.Value.ToManifestObject() as long?;
 					continue;
 				}
 
@@ -533,7 +533,7 @@ internal class PFMDeserializer
 				{
 					// Only integer values are accepted. Convert.ToUInt32 throws on negative values
 					// or ones above uint range, and such values are ignored here.
-					if (keyValuePair.Value.ToObject() is not long value) continue;
+					if (keyValuePair.Value.ToManifestObject() is not long value) continue;
 					
 					try
 					{
@@ -554,7 +554,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					schema.Suggestions = SuggestionsTransformer(keyValuePair.Value.ToObject());
+					schema.Suggestions = SuggestionsTransformer(keyValuePair.Value.ToManifestObject());
 					continue;
 				}
 
@@ -565,7 +565,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					schema.TypeAdapter = keyValuePair.Value.ToObject() as string;
+					schema.TypeAdapter = keyValuePair.Value.ToManifestObject() as string;
 					continue;
 				}
 
@@ -576,7 +576,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					schema.UserEditable = keyValuePair.Value.ToObject() as bool?;
+					schema.UserEditable = keyValuePair.Value.ToManifestObject() as bool?;
 					continue;
 				}
 
@@ -587,7 +587,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					schema.UserVisible = keyValuePair.Value.ToObject() as bool?;
+					schema.UserVisible = keyValuePair.Value.ToManifestObject() as bool?;
 					continue;
 				}
 
@@ -598,7 +598,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					schema.ValuePlaceholder = keyValuePair.Value.ToObject() as string;
+					schema.ValuePlaceholder = keyValuePair.Value.ToManifestObject() as string;
 					continue;
 				}
 
@@ -609,7 +609,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					schema.WriteEmpty = keyValuePair.Value.ToObject() as bool?;
+					schema.WriteEmpty = keyValuePair.Value.ToManifestObject() as bool?;
 					continue;
 				}
 
@@ -622,7 +622,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					var allowedFileExtensions = ProfileCreatorAllowedFileTypesToAllowedFileExtensionsTransformer(keyValuePair.Value.ToObject());
+					var allowedFileExtensions = ProfileCreatorAllowedFileTypesToAllowedFileExtensionsTransformer(keyValuePair.Value.ToManifestObject());
 					if (allowedFileExtensions != null)
 					{
 						schema.AllowedFileExtensions ??= allowedFileExtensions;
@@ -639,26 +639,26 @@ internal class PFMDeserializer
 			case "pfm_app_url":
 			{
 				if (target is Manifest manifest) {
-						manifest.AppUri ??= ObjectToUriTransformer(keyValuePair.Value.ToObject());
+						manifest.AppUri ??= ObjectToUriTransformer(keyValuePair.Value.ToManifestObject());
 						continue;
 				}
 				break;
 			}
 				
 			case "pfm_description_reference":
-				target.Description ??= keyValuePair.Value.ToObject() as string;
+				target.Description ??= keyValuePair.Value.ToManifestObject() as string;
 				(unprocessedManifestKeySet ??= new HashSet<string>()).Add(keyValuePair.Key);
 				continue;
 			
 			case "pfm_documentation_url":
-				target.DocumentationUri ??= ObjectToUriTransformer(keyValuePair.Value.ToObject());
+				target.DocumentationUri ??= ObjectToUriTransformer(keyValuePair.Value.ToManifestObject());
 				continue;
 			
 			case "pfm_excluded":
 			{
 				if (target is KeySchema schema)
 				{
-					schema.Ghost ??= keyValuePair.Value.ToObject() as bool?;
+					schema.Ghost ??= keyValuePair.Value.ToManifestObject() as bool?;
 					continue;
 				}
 
@@ -669,7 +669,7 @@ internal class PFMDeserializer
 			{
 				if (target is Manifest manifest)
 				{
-					manifest.Icon ??= ObjectToImmutableArrayOfByte(keyValuePair.Value.ToObject());
+					manifest.Icon ??= ObjectToImmutableArrayOfByte(keyValuePair.Value.ToManifestObject());
 					continue;
 				}
 
@@ -686,7 +686,7 @@ internal class PFMDeserializer
 			{
 				if (target is Manifest manifest)
 				{
-					manifest.LastModification ??= keyValuePair.Value.ToObject() as DateTime?;
+					manifest.LastModification ??= keyValuePair.Value.ToManifestObject() as DateTime?;
 					continue;
 				}
 
@@ -698,7 +698,7 @@ internal class PFMDeserializer
 				continue;
 			
 			case "pfm_note":
-				target.Note ??= keyValuePair.Value.ToObject() as string;
+				target.Note ??= keyValuePair.Value.ToManifestObject() as string;
 				continue;
 			
 			case "pfm_n_platforms" or "pfm_platforms":
@@ -709,7 +709,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema)
 				{
-					foundRangeListAllowsCustomValue = keyValuePair.Value.ToObject() as bool?;
+					foundRangeListAllowsCustomValue = keyValuePair.Value.ToManifestObject() as bool?;
 					continue;
 				}
 
@@ -720,7 +720,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema)
 				{
-					if (keyValuePair.Value.ToObject() is not List<object> titleList) continue;
+					if (keyValuePair.Value.ToManifestObject() is not List<object> titleList) continue;
 					
 					foundRangeListTitles = titleList.OfType<string>().ToList();
 					continue;
@@ -733,7 +733,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema)
 				{
-					foundPFMRequired = keyValuePair.Value.ToObject() as bool?;
+					foundPFMRequired = keyValuePair.Value.ToManifestObject() as bool?;
 					continue;
 				}
 
@@ -759,7 +759,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					schema.Sensitive ??= keyValuePair.Value.ToObject() as bool?;
+					schema.Sensitive ??= keyValuePair.Value.ToManifestObject() as bool?;
 					continue;
 				}
 
@@ -778,7 +778,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema)
 				{
-					foundPFMTypeInput = keyValuePair.Value.ToObject() as string;
+					foundPFMTypeInput = keyValuePair.Value.ToManifestObject() as string;
 					continue;
 				}
 
@@ -804,7 +804,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema schema)
 				{
-					schema.ValuePlaceholder ??= keyValuePair.Value.ToObject() as string;
+					schema.ValuePlaceholder ??= keyValuePair.Value.ToManifestObject() as string;
 					continue;
 				}
 
@@ -815,7 +815,7 @@ internal class PFMDeserializer
 			{
 				if (target is KeySchema)
 				{
-					foundPFMValueProcessor = keyValuePair.Value.ToObject() as string;
+					foundPFMValueProcessor = keyValuePair.Value.ToManifestObject() as string;
 					continue;
 				}
 
@@ -1071,7 +1071,7 @@ internal class PFMDeserializer
 
 		// Every key in the set comes from this same source, so the lookup by index always finds
 		// it.
-		targetInstance.UnprocessedManifestKeys = unprocessedManifestKeys.Select(manifestKey => new KeyValuePair<string, object?>(manifestKey, source[manifestKey].ToObject())).ToImmutableDictionary(kvp => kvp.Key, kvp => kvp.Value);
+		targetInstance.UnprocessedManifestKeys = unprocessedManifestKeys.Select(manifestKey => new KeyValuePair<string, object?>(manifestKey, source[manifestKey].ToManifestObject())).ToImmutableDictionary(kvp => kvp.Key, kvp => kvp.Value);
 	}
 
 	#region Deserialization Custom Value Transformers

@@ -57,7 +57,7 @@ namespace NORSANEX.Manifests.Serialization
 		{
 			// Conversion happens before saving, so an incompatible value throws before the file is
 			// created or overwritten.
-			PropertyListParser.SaveAsXml(PlistCompatibleDictionary(PFMSerializer.SerializeToDictionary(manifest, extensions)), path);
+			PropertyListParser.SaveAsXml(NSObject.Wrap(PlistCompatibleDictionary(PFMSerializer.SerializeToDictionary(manifest, extensions))), new FileInfo(path));
 		}
 
 		/// <summary>

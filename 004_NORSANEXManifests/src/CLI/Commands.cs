@@ -1,0 +1,225 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Claunia.PropertyList;
+using NORSANEX.Manifests.Extensions;
+using NORSANEX.Manifests.Serialization;
+
+namespace NORSANEX.Manifests.CLI
+{
+	/// <summary>
+	/// The start of ManifestConverter: converts manifests from one format to another.
+	/// </summary>
+	public static class Commands
+	{
+		internal static readonly string Usage =
+			"Usage:\n" +
+			"  ManifestConverter -f <output-format> [-i <input-format>] [-o <output-path>]... <input-path>...\n" +
+			"\n" +
+			"Output paths, when given, pair with the input paths by position; otherwise each output is written to the\n" +
+			"current directory, named after its input. Without -i, the input format is detected from the input.\n" +
+			"\n" +
+			"Input formats:\n" + FormatList<InputFormat>() +
+			"Output formats:\n" + FormatList<OutputFormat>();
+
+		public static int Main(string[] args)
+		{
+			try
+			{
+				Run(args);
+				return 0;
+			}
+			catch (CLIException exception)
+			{
+				Console.Error.WriteLine(exception.ErrorMessage);
+				return exception.ExitCode;
+			}
+		}
+
+		public static string AddTrailingDirectorySeparatorIfMissing(string path) => Utilities.FastenDirectoryPath(path);
+
+		private static void Run(string[] args)
+		{
+			List<string> inputPaths = new();
+			List<string> outputPaths = new();
+			string? inputFormatName = null;
+			string? outputFormatName = null;
+
+			for (int i = 0; i < args.Length; i++)
+			{
+				switch (args[i])
+				{
+				case "-f" when i + 1 < args.Length:
+					outputFormatName = args[++i];
+					break;
+				case "-i" when i + 1 < args.Length:
+					inputFormatName = args[++i];
+					break;
+				case "-o" when i + 1 < args.Length:
+					outputPaths.Add(args[++i]);
+					break;
+				case var option when option.StartsWith("-"):
+					throw new CLIException(Usage, 2);
+				default:
+					inputPaths.Add(args[i]);
+					break;
+				}
+			}
+
+			if (outputFormatName == null)
+			{
+				throw new CLIException(Usage, 2);
+			}
+
+			Convert(inputPaths, outputPaths, inputFormatName, outputFormatName);
+		}
+
+		private static void Convert(List<string> inputPaths, List<string> outputPaths, string? inputFormatName, string outputFormatName)
+		{
+			if (inputPaths.Count == 0)
+			{
+				throw new NoInputPaths();
+			}
+			if (outputPaths.Count > 0 && outputPaths.Count != inputPaths.Count)
+			{
+				throw new InputAndOutputPathsMismatch();
+			}
+			if (FormatNamed<OutputFormat>(outputFormatName) is not OutputFormat outputFormat)
+			{
+				throw new BadOutputFormatException(outputFormatName);
+			}
+			InputFormat? givenInputFormat = null;
+			if (inputFormatName != null)
+			{
+				givenInputFormat = FormatNamed<InputFormat>(inputFormatName) ?? throw new CLIException(Usage, 2);
+			}
+
+			for (int i = 0; i < inputPaths.Count; i++)
+			{
+				WorkRecord record = outputPaths.Count > 0
+					? new WorkRecord(inputPaths[i], Path.GetDirectoryName(Path.GetFullPath(outputPaths[i]))!, Path.GetFileName(outputPaths[i]))
+					: new WorkRecord(inputPaths[i], Directory.GetCurrentDirectory(), null);
+				string outputPath = outputPaths.Count > 0
+					? record.OutputPath
+					: record.OutputPathSuggestingExtension($"{outputFormat.GetAttribute<FormatCommandLineNameAttribute>()!.CommandLineName}.{(outputFormat == OutputFormat.cydaTraJSON ? "json" : "plist")}");
+				InputFormat inputFormat = givenInputFormat ?? DetectInputFormat(record);
+
+				try
+				{
+					WriteManifest(LoadManifest(record, inputFormat), outputFormat, record, outputPath);
+				}
+				catch (CLIException)
+				{
+					throw;
+				}
+				catch (Exception)
+				{
+					throw new ConversionFailedUnknownException(record.InputName);
+				}
+			}
+		}
+
+		/// <summary>
+		/// A directory is a manifest bundle; a plist is a PFM when it holds PFM keys, and a preference plist otherwise.
+		/// </summary>
+		private static InputFormat DetectInputFormat(WorkRecord record)
+		{
+			if (Directory.Exists(record.InputPath))
+			{
+				return InputFormat.ManifestBundle;
+			}
+			if (!File.Exists(record.InputPath))
+			{
+				throw new InputLoadingFailedException(record.InputName);
+			}
+			switch (Path.GetExtension(record.InputPath).ToLowerInvariant())
+			{
+			case ".yaml" or ".yml":
+				return InputFormat.AppleYAML;
+			case ".json":
+				return InputFormat.RenlemexJSON;
+			}
+			try
+			{
+				if (PropertyListParser.Parse(record.InputPath) is NSDictionary dictionary)
+				{
+					return dictionary.ContainsKey("pfm_domain") || dictionary.ContainsKey("pfm_subkeys") ? InputFormat.PFM : InputFormat.Plist;
+				}
+			}
+			catch
+			{
+				// Not a plist either.
+			}
+			throw new InputFormatNotDetectable(record.InputName);
+		}
+
+		private static Manifest LoadManifest(WorkRecord record, InputFormat inputFormat)
+		{
+			switch (inputFormat)
+			{
+			case InputFormat.PFM:
+				try
+				{
+					return PFMSerialization.DeserializeFromXMLPlistFile(record.InputPath);
+				}
+				catch
+				{
+					throw new InputLoadingFailedException(record.InputName);
+				}
+			default:
+				throw new ConversionNotSupported(inputFormat.GetAttribute<FormatDisplayNameAttribute>()!.DisplayName, "a manifest");
+			}
+		}
+
+		private static void WriteManifest(Manifest manifest, OutputFormat outputFormat, WorkRecord record, string outputPath)
+		{
+			try
+			{
+				switch (outputFormat)
+				{
+				case OutputFormat.cydaTraJSON:
+					PFMSerialization.SerializeToJSONFile(manifest, outputPath, PFMExtensions.cydaTra);
+					break;
+				case OutputFormat.cydaTraPlist:
+					PFMSerialization.SerializeToXMLPlistFile(manifest, outputPath, PFMExtensions.cydaTra);
+					break;
+				case OutputFormat.PFMX:
+					PFMSerialization.SerializeToXMLPlistFile(manifest, outputPath, PFMExtensions.PFMX);
+					break;
+				case OutputFormat.BasePFM:
+					PFMSerialization.SerializeToXMLPlistFile(manifest, outputPath, PFMExtensions.None);
+					break;
+				case OutputFormat.ProfileCreator:
+					PFMSerialization.SerializeToXMLPlistFile(manifest, outputPath, PFMExtensions.ProfileCreator);
+					break;
+				default:
+					PFMSerialization.SerializeToXMLPlistFile(manifest, outputPath);
+					break;
+				}
+			}
+			catch (Exception exception) when (exception is IOException or UnauthorizedAccessException)
+			{
+				throw new FailedWritingOutputException(record.InputName);
+			}
+			catch (Exception) when (outputFormat == OutputFormat.cydaTraJSON)
+			{
+				throw new cydaTraPlistFailedEncodingToJSONException(record.InputName);
+			}
+		}
+
+		private static TFormat? FormatNamed<TFormat>(string commandLineName) where TFormat : struct, Enum
+		{
+			return Enum.GetValues<TFormat>()
+				.Where(format => format.GetAttribute<FormatCommandLineNameAttribute>()?.CommandLineName == commandLineName)
+				.Select(format => (TFormat?)format)
+				.FirstOrDefault();
+		}
+
+		private static string FormatList<TFormat>() where TFormat : struct, Enum
+		{
+			return string.Concat(Enum.GetValues<TFormat>().Select(format =>
+				$"  {format.GetAttribute<FormatCommandLineNameAttribute>()!.CommandLineName,-16}{format.GetAttribute<FormatDisplayNameAttribute>()!.DisplayName}\n"));
+		}
+	}
+}
