@@ -99,7 +99,7 @@ namespace DevKit
 
                 if (Feedback is string feedback && feedback.Length > 0)
                 {
-                    SentrySdk.CaptureUserFeedback(new UserFeedback(id, null, null, feedback));
+                    SentrySdk.CaptureFeedback(new SentryFeedback(feedback, associatedEventId: id));
                 }
             }
             catch

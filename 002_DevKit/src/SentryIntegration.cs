@@ -295,11 +295,11 @@ namespace DevKit
                     {
                         if (e is INativeException nativeException)
                         {
-                            @event.AddBreadcrumb(new Breadcrumb(nativeException.NativeReport, "NativeReport", level: BreadcrumbLevel.Critical));
+                            @event.AddBreadcrumb(new Breadcrumb(nativeException.NativeReport, "NativeReport", level: BreadcrumbLevel.Fatal));
                         }
                         else
                         {
-                            @event.AddBreadcrumb(new Breadcrumb(e.StackTrace ?? "", "ManagedReport", level: BreadcrumbLevel.Critical));
+                            @event.AddBreadcrumb(new Breadcrumb(e.StackTrace ?? "", "ManagedReport", level: BreadcrumbLevel.Fatal));
 
                             // The fingerprint is the exception type plus every non-empty stack
                             // line, so crashes only group together when their type and full trace

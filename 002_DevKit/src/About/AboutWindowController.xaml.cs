@@ -86,16 +86,16 @@ namespace DevKit.About
         
         AcknowledgementsWindowController AcknowledgementsWindowController { get; set; }
 
-        [DP] public Action LeftButtonAction { get; private set; }
-        [DP] public Action RightButtonAction { get; private set; }
-        [DP(DefaultValue = "cydaTra")] public string AppName { get; private set; }
-        [DP] public string Version { get; private set; }
-        [DP] public string Copyright { get; private set; }
-        [DP] public string LeftButtonTitle { get; private set; }
-        [DP] public string RightButtonTitle { get; private set; }
-        [DP] public ImageSource AppIcon { get; set; }
-        [DP] public string UUID { get; set; }
-        [DP] public ImageSource SwissMadeImage { get; set; }
+        [DP] public Action LeftButtonAction { get => Get<Action>(); private set => Set(value); }
+        [DP] public Action RightButtonAction { get => Get<Action>(); private set => Set(value); }
+        [DP(DefaultValue = "cydaTra")] public string AppName { get => Get<string>(); private set => Set(value); }
+        [DP] public string Version { get => Get<string>(); private set => Set(value); }
+        [DP] public string Copyright { get => Get<string>(); private set => Set(value); }
+        [DP] public string LeftButtonTitle { get => Get<string>(); private set => Set(value); }
+        [DP] public string RightButtonTitle { get => Get<string>(); private set => Set(value); }
+        [DP] public ImageSource AppIcon { get => Get<ImageSource>(); set => Set(value); }
+        [DP] public string UUID { get => Get<string>(); set => Set(value); }
+        [DP] public ImageSource SwissMadeImage { get => Get<ImageSource>(); set => Set(value); }
 
         /// <summary>
         /// Only a four-digit range has its end year replaced, e.g. "2015-2019" becomes "2015-2025"
