@@ -176,26 +176,13 @@ namespace NORSANEX.Manifests.CLI
 		{
 			try
 			{
-				switch (outputFormat)
+				if (outputFormat == OutputFormat.cydaTraJSON)
 				{
-				case OutputFormat.cydaTraJSON:
-					PFMSerialization.SerializeToJSONFile(manifest, outputPath, PFMExtensions.cydaTra);
-					break;
-				case OutputFormat.cydaTraPlist:
-					PFMSerialization.SerializeToXMLPlistFile(manifest, outputPath, PFMExtensions.cydaTra);
-					break;
-				case OutputFormat.PFMX:
-					PFMSerialization.SerializeToXMLPlistFile(manifest, outputPath, PFMExtensions.PFMX);
-					break;
-				case OutputFormat.BasePFM:
-					PFMSerialization.SerializeToXMLPlistFile(manifest, outputPath, PFMExtensions.None);
-					break;
-				case OutputFormat.ProfileCreator:
-					PFMSerialization.SerializeToXMLPlistFile(manifest, outputPath, PFMExtensions.ProfileCreator);
-					break;
-				default:
-					PFMSerialization.SerializeToXMLPlistFile(manifest, outputPath);
-					break;
+					PFMSerialization.SerializeToJSONFile(manifest, outputPath, ExtensionsFor(outputFormat));
+				}
+				else
+				{
+					PFMSerialization.SerializeToXMLPlistFile(manifest, outputPath, ExtensionsFor(outputFormat));
 				}
 			}
 			catch (Exception exception) when (exception is IOException or UnauthorizedAccessException)
@@ -207,6 +194,18 @@ namespace NORSANEX.Manifests.CLI
 				throw new cydaTraPlistFailedEncodingToJSONException(record.InputName);
 			}
 		}
+
+		/// <summary>
+		/// The PFM dialects that each output format writes.
+		/// </summary>
+		internal static PFMExtensions ExtensionsFor(OutputFormat outputFormat) => outputFormat switch
+		{
+			OutputFormat.cydaTraPlist or OutputFormat.cydaTraJSON => PFMExtensions.cydaTra,
+			OutputFormat.PFMX => PFMExtensions.PFMX,
+			OutputFormat.BasePFM => PFMExtensions.None,
+			OutputFormat.ProfileCreator => PFMExtensions.ProfileCreator,
+			_ => PFMExtensions.Unknown | PFMExtensions.cydaTra | PFMExtensions.PFMX | PFMExtensions.ProfileCreator,
+		};
 
 		private static TFormat? FormatNamed<TFormat>(string commandLineName) where TFormat : struct, Enum
 		{
