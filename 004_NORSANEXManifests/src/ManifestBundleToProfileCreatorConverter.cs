@@ -1,6 +1,5 @@
 using Claunia.PropertyList;
 
-using NORSANEX.Extensions;
 using NORSANEX.Manifests.Builders;
 
 using NORSANEX.Manifests.ManifestBundle;

@@ -2,7 +2,6 @@ using System.Text.Json;
 
 using Claunia.PropertyList;
 
-using NORSANEX.Extensions;
 using NORSANEX.Manifests.RenlemexJSON;
 
 namespace NORSANEX.Manifests
@@ -57,7 +56,7 @@ namespace NORSANEX.Manifests
         /// The domain comes from the caller because the schema carries none; Title and Description
         /// are copied only when present.
         /// </summary>
-        public static NSDictionary Convert(Manifest renlemexManifest, string domain)
+        public static NSDictionary Convert(RenlemexJSON.Manifest renlemexManifest, string domain)
         {
             var pfmContent = ManifestBuilder.GetPFMTemplate();
 
@@ -300,7 +299,7 @@ namespace NORSANEX.Manifests
                     {
                         if (enumValue is JsonElement jsonEnumTitle)
                         {
-                            if (GetNSObjectFromJsonElement(jsonEnumTitle, propertyType) is NSObject enumTitleObject)
+                            if (GetNSObjectFromJsonElement(jsonEnumTitle, PlistType.String) is NSObject enumTitleObject)
                             {
                                 enumTitlesArray.Add(enumTitleObject);
                             }

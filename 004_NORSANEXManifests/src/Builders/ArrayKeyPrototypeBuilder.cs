@@ -1,4 +1,3 @@
-using NORSANEX.Manifests.Model;
 using NORSANEX.Manifests.Serialization.AppleYAML;
 
 namespace NORSANEX.Manifests.Builders

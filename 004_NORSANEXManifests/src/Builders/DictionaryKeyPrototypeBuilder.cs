@@ -1,4 +1,3 @@
-using NORSANEX.Manifests.Model;
 using NORSANEX.Manifests.Serialization.AppleYAML;
 using System.Collections.Generic;
 

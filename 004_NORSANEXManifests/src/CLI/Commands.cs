@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json;
 using Claunia.PropertyList;
 using NORSANEX.Manifests.Extensions;
+using NORSANEX.Manifests.RenlemexJSON;
 using NORSANEX.Manifests.Serialization;
 
 namespace NORSANEX.Manifests.CLI
@@ -154,8 +156,12 @@ namespace NORSANEX.Manifests.CLI
 			throw new InputFormatNotDetectable(record.InputName);
 		}
 
+		/// <summary>
+		/// Plist, bundle and Renlemex inputs are converted to a PFM first, which the PFM reader then reads.
+		/// </summary>
 		private static Manifest LoadManifest(WorkRecord record, InputFormat inputFormat)
 		{
+			NSDictionary pfm;
 			switch (inputFormat)
 			{
 			case InputFormat.PFM:
@@ -167,10 +173,75 @@ namespace NORSANEX.Manifests.CLI
 				{
 					throw new InputLoadingFailedException(record.InputName);
 				}
+			case InputFormat.Plist:
+				string domain = DomainFromInputName(record);
+				try
+				{
+					pfm = PlistToManifestConverter.Convert(domain, PropertyListParser.Parse(record.InputPath), OutputFormat.AllPFM);
+				}
+				catch
+				{
+					throw new InputLoadingFailedException(record.InputName);
+				}
+				break;
+			case InputFormat.ManifestBundle:
+				try
+				{
+					pfm = ManifestBundleToProfileCreatorConverter.Convert(record.InputPath);
+				}
+				catch
+				{
+					throw new InputLoadingFailedException(record.InputName);
+				}
+				break;
+			case InputFormat.RenlemexJSON:
+				pfm = RenlemexJSONToProfileCreatorPFMConverter.Convert(LoadRenlemexSchema(record), DomainFromInputName(record));
+				break;
 			default:
 				throw new ConversionNotSupported(inputFormat.GetAttribute<FormatDisplayNameAttribute>()!.DisplayName, "a manifest");
 			}
+			try
+			{
+				return PFMSerialization.DeserializeFromDictionaryPlist(pfm);
+			}
+			catch
+			{
+				throw new cydaTraPlistFailedParsingException(record.InputName);
+			}
 		}
+
+		/// <summary>
+		/// The domain is the input's file name without its extension: com.example.app.plist gives com.example.app.
+		/// </summary>
+		private static string DomainFromInputName(WorkRecord record)
+		{
+			string domain = Path.GetFileNameWithoutExtension(record.InputPath);
+			return domain.Length > 0 ? domain : throw new NoUsableInputFileNameException(record.InputName);
+		}
+
+		private static RenlemexJSON.Manifest LoadRenlemexSchema(WorkRecord record)
+		{
+			try
+			{
+				using JsonDocument schema = JsonDocument.Parse(record.GetInputAsString());
+				if (HasReference(schema.RootElement))
+				{
+					throw new JSONReferencesNotSupportedException(record.InputName);
+				}
+				return schema.Deserialize(ManifestRootSourceGenerationContext.Default.Manifest)!;
+			}
+			catch (JsonException)
+			{
+				throw new JSONSchemaFailedParsingException(record.InputName);
+			}
+		}
+
+		private static bool HasReference(JsonElement element) => element.ValueKind switch
+		{
+			JsonValueKind.Object => element.EnumerateObject().Any(property => property.Name == "$ref" || HasReference(property.Value)),
+			JsonValueKind.Array => element.EnumerateArray().Any(HasReference),
+			_ => false
+		};
 
 		private static void WriteManifest(Manifest manifest, OutputFormat outputFormat, WorkRecord record, string outputPath)
 		{
