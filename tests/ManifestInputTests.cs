@@ -19,8 +19,6 @@ public class ManifestInputTests
         return path;
     }
 
-    static string Plist(string dict) => $"<?xml version=\"1.0\" encoding=\"UTF-8\"?><plist version=\"1.0\"><dict>{dict}</dict></plist>";
-
     // Runs the program on input (format detected) and reads the manifest it wrote.
     static NSDictionary Run(string input)
     {
@@ -38,7 +36,7 @@ public class ManifestInputTests
     [Fact]
     public void PlistInputTakesItsDomainFromTheFileName()
     {
-        var manifest = Run(Write("com.example.app.plist", Plist("<key>Count</key><integer>3</integer>")));
+        var manifest = Run(Write("com.example.app.plist", PFMSerializationTests.Plist("<key>Count</key><integer>3</integer>")));
         Assert.Equal("com.example.app", manifest["pfm_domain"].ToString());
         Assert.Equal("integer", Subkey(manifest, "Count")["pfm_type"].ToString());
         Assert.Equal("string", Subkey(manifest, "PayloadType")["pfm_type"].ToString());
@@ -47,7 +45,7 @@ public class ManifestInputTests
     [Fact]
     public void BundleReadsLocalizableStringsIntoTitlesAndDescriptions()
     {
-        Write("B.bundle/Contents/Resources/com.example.bundle.manifest", Plist(
+        Write("B.bundle/Contents/Resources/com.example.bundle.manifest", PFMSerializationTests.Plist(
             "<key>pfm_name</key><string>Root</string><key>pfm_subkeys</key><array><dict><key>pfm_name</key><string>Key1</string><key>pfm_type</key><string>string</string></dict></array>"));
         Write("B.bundle/Contents/Resources/en.lproj/Localizable.strings",
             "\"Root.pfm_title\" = \"Bundle Title\";\n\"Root.pfm_description\" = \"Bundle Desc\";\n\"Key1.pfm_title\" = \"Key One\";\n\"Key1.pfm_description\" = \"Key one desc\";\n");
@@ -111,17 +109,8 @@ public class ManifestInputTests
     public void BadInputsGiveTheirErrors(string fileName, string content, string message)
     {
         string input = Write(Path.Combine(Guid.NewGuid().ToString(), fileName), content);
-        var error = new StringWriter();
-        var standardError = Console.Error;
-        Console.SetError(error);
-        try
-        {
-            Assert.Equal(1, Commands.Main(new[] { "-f", "pfm", "-o", input + ".out", input }));
-        }
-        finally
-        {
-            Console.SetError(standardError);
-        }
-        Assert.Contains(message, error.ToString());
+        (int exitCode, string error) = ManifestConverterTests.Run("-f", "pfm", "-o", input + ".out", input);
+        Assert.Equal(1, exitCode);
+        Assert.Contains(message, error);
     }
 }

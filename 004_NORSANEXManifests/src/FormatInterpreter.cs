@@ -60,4 +60,19 @@ namespace NORSANEX.Manifests
 		[FormatCommandLineName("profilecreator")]
 		ProfileCreator
 	}
+
+	internal static class OutputFormatExtensions
+	{
+		/// <summary>
+		/// The PFM dialects that each output format writes.
+		/// </summary>
+		internal static Serialization.PFMExtensions PFMExtensions(this OutputFormat outputFormat) => outputFormat switch
+		{
+			OutputFormat.cydaTraPlist or OutputFormat.cydaTraJSON => Serialization.PFMExtensions.cydaTra,
+			OutputFormat.PFMX => Serialization.PFMExtensions.PFMX,
+			OutputFormat.BasePFM => Serialization.PFMExtensions.None,
+			OutputFormat.ProfileCreator => Serialization.PFMExtensions.ProfileCreator,
+			_ => Serialization.PFMExtensions.Unknown | Serialization.PFMExtensions.cydaTra | Serialization.PFMExtensions.PFMX | Serialization.PFMExtensions.ProfileCreator,
+		};
+	}
 }

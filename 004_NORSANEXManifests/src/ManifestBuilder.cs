@@ -42,15 +42,7 @@ namespace NORSANEX.Manifests
 				subkeys.Add(keyPrototypeBuilder.Build());
 			}
 
-			var extensions = outputFormat switch
-			{
-				OutputFormat.cydaTraPlist or OutputFormat.cydaTraJSON => PFMExtensions.cydaTra,
-				OutputFormat.PFMX => PFMExtensions.PFMX,
-				OutputFormat.BasePFM => PFMExtensions.None,
-				OutputFormat.ProfileCreator => PFMExtensions.ProfileCreator,
-				_ => PFMExtensions.Unknown | PFMExtensions.cydaTra | PFMExtensions.PFMX | PFMExtensions.ProfileCreator,
-			};
-			return PFMSerialization.SerializeToXMLPlistDictionary(PFMSerialization.DeserializeFromDictionaryPlist(pfm), extensions);
+			return PFMSerialization.SerializeToXMLPlistDictionary(PFMSerialization.DeserializeFromDictionaryPlist(pfm), outputFormat.PFMExtensions());
 		}
 
 		/// <summary>

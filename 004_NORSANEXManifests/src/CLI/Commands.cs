@@ -249,11 +249,11 @@ namespace NORSANEX.Manifests.CLI
 			{
 				if (outputFormat == OutputFormat.cydaTraJSON)
 				{
-					PFMSerialization.SerializeToJSONFile(manifest, outputPath, ExtensionsFor(outputFormat));
+					PFMSerialization.SerializeToJSONFile(manifest, outputPath, outputFormat.PFMExtensions());
 				}
 				else
 				{
-					PFMSerialization.SerializeToXMLPlistFile(manifest, outputPath, ExtensionsFor(outputFormat));
+					PFMSerialization.SerializeToXMLPlistFile(manifest, outputPath, outputFormat.PFMExtensions());
 				}
 			}
 			catch (Exception exception) when (exception is IOException or UnauthorizedAccessException)
@@ -265,18 +265,6 @@ namespace NORSANEX.Manifests.CLI
 				throw new cydaTraPlistFailedEncodingToJSONException(record.InputName);
 			}
 		}
-
-		/// <summary>
-		/// The PFM dialects that each output format writes.
-		/// </summary>
-		internal static PFMExtensions ExtensionsFor(OutputFormat outputFormat) => outputFormat switch
-		{
-			OutputFormat.cydaTraPlist or OutputFormat.cydaTraJSON => PFMExtensions.cydaTra,
-			OutputFormat.PFMX => PFMExtensions.PFMX,
-			OutputFormat.BasePFM => PFMExtensions.None,
-			OutputFormat.ProfileCreator => PFMExtensions.ProfileCreator,
-			_ => PFMExtensions.Unknown | PFMExtensions.cydaTra | PFMExtensions.PFMX | PFMExtensions.ProfileCreator,
-		};
 
 		private static TFormat? FormatNamed<TFormat>(string commandLineName) where TFormat : struct, Enum
 		{
