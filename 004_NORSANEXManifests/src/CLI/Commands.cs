@@ -167,6 +167,18 @@ namespace NORSANEX.Manifests.CLI
 				{
 					throw new InputLoadingFailedException(record.InputName);
 				}
+			case InputFormat.AppleYAML:
+				string yaml = record.GetInputAsString();
+				Serialization.AppleYAML.Manifest yamlManifest;
+				try
+				{
+					yamlManifest = Serialization.AppleYAML.ManifestLoader.LoadAppleYAML(yaml);
+				}
+				catch
+				{
+					throw new YAMLSchemaFailedParsingException(record.InputName);
+				}
+				return yamlManifest.ToModel();
 			default:
 				throw new ConversionNotSupported(inputFormat.GetAttribute<FormatDisplayNameAttribute>()!.DisplayName, "a manifest");
 			}

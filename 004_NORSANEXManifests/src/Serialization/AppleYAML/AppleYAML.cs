@@ -409,31 +409,31 @@ namespace NORSANEX.Manifests.Serialization.AppleYAML {
 
                         switch (vt) {
 
-                        case ValueType.Email:
+                        case AppleYAML.ValueType.Email:
 
                             subkey.Format = "^[^@]+@[^@]+$";
                                 break;
 
-                        case ValueType.Localtime:
+                        case AppleYAML.ValueType.Localtime:
 
                             // Matches e.g. 2024-01-31T09:05:00 with no zone; digits are checked by
                             // range only, so 2024-19-39 also passes.
                             subkey.Format = @"^\d\d\d\d-[01]\d-[0-3]\dT[0-2]\d:[0-5]\d:[0-5]\d$";
                             break;
 
-                        case ValueType.Timestamp:
+                        case AppleYAML.ValueType.Timestamp:
 
                             // As Localtime but requires Z or a four-digit offset such as +0100; an
                             // offset written as +01:00 does not match.
                             subkey.Format = @"^\d\d\d\d-[01]\d-[0-3]\dT[0-2]\d:[0-5]\d:[0-5]\d(Z|[\+\-]\d{4})$";
                             break;
 
-                        case ValueType.URL:
+                        case AppleYAML.ValueType.URL:
 
                             subkey.Format = @"^https?://.+$";
                             break;
 
-                        case ValueType.UUID:
+                        case AppleYAML.ValueType.UUID:
 
                             // Accepts letters beyond a to f, so it checks the grouping 8-4-4-4-12
                             // only.

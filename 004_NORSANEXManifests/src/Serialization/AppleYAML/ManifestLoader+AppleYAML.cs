@@ -1,4 +1,3 @@
-using NORSANEX.Manifests.Model;
 using NORSANEX.Manifests.Serialization;
 using System;
 using YamlDotNet.Serialization;
@@ -6,6 +5,21 @@ using YamlDotNet.Serialization.NamingConventions;
 
 namespace NORSANEX.Manifests.Serialization.AppleYAML
 {
+	/// <summary>
+	/// Reads an Apple device-management YAML schema through the static context, with no reflection.
+	/// </summary>
+	public static class ManifestLoader
+	{
+		public static Manifest LoadAppleYAML(string yaml)
+		{
+			return new StaticDeserializerBuilder(new ManifestStaticContext())
+				.WithTypeConverter(new ValueTypeStringEnumConverter())
+				.IgnoreUnmatchedProperties()
+				.Build()
+				.Deserialize<Manifest>(yaml);
+		}
+	}
+
 	/// <summary>
 	/// Precompiled YamlDotNet accessor for Manifest, reading and writing members by their YAML
 	/// property name without reflection.
