@@ -173,6 +173,18 @@ namespace NORSANEX.Manifests.CLI
 				{
 					throw new InputLoadingFailedException(record.InputName);
 				}
+			case InputFormat.AppleYAML:
+				string yaml = record.GetInputAsString();
+				Serialization.AppleYAML.Manifest yamlManifest;
+				try
+				{
+					yamlManifest = Serialization.AppleYAML.ManifestLoader.LoadAppleYAML(yaml);
+				}
+				catch
+				{
+					throw new YAMLSchemaFailedParsingException(record.InputName);
+				}
+				return yamlManifest.ToModel();
 			case InputFormat.Plist:
 				string domain = DomainFromInputName(record);
 				try
