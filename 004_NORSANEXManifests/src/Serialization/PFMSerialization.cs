@@ -282,7 +282,7 @@ namespace NORSANEX.Manifests.Serialization
 		// Given a manifest that was produced by the PFM Serializer, outputs a valid dictionary for Apple-style XML plist
 		// serialization, for passing to NSObject.Wrap(itemReturnedFromAbove). Throws if the manifest contains unsupported
 		// values.
-		private static Dictionary<string, object?> PlistCompatibleDictionary(IDictionary dictionary)
+		internal static Dictionary<string, object?> PlistCompatibleDictionary(IDictionary dictionary)
 		{
 			// Ordinal comparison keeps keys that differ only in case or culture-specific form as
 			// separate entries.
