@@ -290,10 +290,11 @@ namespace NORSANEX.Manifests
         /// are converted, then the category, support file, icon, sort priority and the settings'
         /// key handling are applied and dangling references pruned. Each manifest is written as
         /// "domain.plist" ("Configuration" for the general configuration, "domain-platform.plist"
-        /// for a split); items without a string pfm_domain write nothing. Returns each written file
-        /// with its manifest.
+        /// for a split); items without a string pfm_domain write nothing. Support files are searched
+        /// in supportSearchDirectories when given, else in the settings' SupportSearchDirectory.
+        /// Returns each written file with its manifest.
         /// </summary>
-        internal static Dictionary<Uri, Dictionary<string, object>> StandardizeManifests(List<StandardizationItem> items, StandardizationSettings settings, Uri outputDirectory)
+        internal static Dictionary<Uri, Dictionary<string, object>> StandardizeManifests(List<StandardizationItem> items, StandardizationSettings settings, Uri outputDirectory, List<Uri>? supportSearchDirectories = null)
         {
             GenericSupport genericSupport = new GenericSupport
             {
@@ -302,7 +303,7 @@ namespace NORSANEX.Manifests
                 ScrubThirdPartyPlaceholders = settings.ScrubThirdPartyPlaceholders,
                 HidePayloadTopLevelKeys = settings.HidePayloadTopLevelKeys,
             };
-            List<Uri> supportSearchDirectoryUris = settings.SupportSearchDirectory is Uri supportSearchDirectory ? new List<Uri> { supportSearchDirectory } : new List<Uri>();
+            List<Uri> supportSearchDirectoryUris = supportSearchDirectories ?? (settings.SupportSearchDirectory is Uri supportSearchDirectory ? new List<Uri> { supportSearchDirectory } : new List<Uri>());
             Dictionary<Uri, Dictionary<string, object>> written = new Dictionary<Uri, Dictionary<string, object>>();
 
             Directory.CreateDirectory(outputDirectory.LocalPath);

@@ -18,9 +18,11 @@ namespace NORSANEX.Manifests.CLI
 		internal static readonly string Usage =
 			"Usage:\n" +
 			"  ManifestConverter -f <output-format> [-i <input-format>] [-o <output-path>]... <input-path>...\n" +
+			"  ManifestConverter <working-directory>\n" +
 			"\n" +
 			"Output paths, when given, pair with the input paths by position; otherwise each output is written to the\n" +
 			"current directory, named after its input. Without -i, the input format is detected from the input.\n" +
+			"Given only a working directory, the operations of its manifest-operations.plist are run.\n" +
 			"\n" +
 			"Input formats:\n" + FormatList<InputFormat>() +
 			"Output formats:\n" + FormatList<OutputFormat>();
@@ -69,12 +71,81 @@ namespace NORSANEX.Manifests.CLI
 				}
 			}
 
+			if (outputFormatName == null && inputFormatName == null && outputPaths.Count == 0)
+			{
+				switch (inputPaths.Count)
+				{
+				case 1:
+					ProcessOperations(inputPaths[0]);
+					return;
+				case > 1:
+					throw new MultipleArgumentsProvidedException();
+				}
+			}
 			if (outputFormatName == null)
 			{
 				throw new CLIException(Usage, 2);
 			}
 
 			Convert(inputPaths, outputPaths, inputFormatName, outputFormatName);
+		}
+
+		/// <summary>
+		/// Standardizes each entry of the working directory's manifest-operations.plist into its output directory, the
+		/// way the repositories standardize their manifests.
+		/// </summary>
+		private static void ProcessOperations(string workingDirectoryPath)
+		{
+			if (!Directory.Exists(workingDirectoryPath))
+			{
+				throw new SpecifiedWorkingDirectoryDoesNotExistException();
+			}
+			var workingDirectory = new Uri(AddTrailingDirectorySeparatorIfMissing(Path.GetFullPath(workingDirectoryPath)));
+			var operationSettings = new OperationSettings(workingDirectory);
+
+			var items = operationSettings.Operations.Select(operation => StandardizationItemFor(operation, workingDirectory)).ToList();
+			var settings = new StandardizationSettings
+			{
+				HidePayloadTopLevelKeys = true,
+				ScrubThirdPartyPlaceholders = true,
+				SortOrder = operationSettings.SortOrder,
+				IconSearchDirectories = operationSettings.IconSearchDirectories,
+			};
+			UpdatingManifestRepository.StandardizeManifests(items, settings, operationSettings.OutputDirectoryUri, operationSettings.ManifestSupportSearchDirectories);
+		}
+
+		/// <summary>
+		/// An entry names its OriginalManifests (paths under the working directory, merged in that order), and may give
+		/// its Category (system, application or user) and the MergeOptions that merge them.
+		/// </summary>
+		private static StandardizationItem StandardizationItemFor(Dictionary<string, object> operation, Uri workingDirectory)
+		{
+			var originalManifests = new Dictionary<Uri, Dictionary<string, object>>();
+			foreach (string path in (operation.Get(nameof(StandardizationItem.OriginalManifests)) as List<object>)?.OfType<string>() ?? [])
+			{
+				var uri = new Uri(workingDirectory, path);
+				if (!File.Exists(uri.LocalPath) || Utilities.LoadManifests([uri]).FirstOrDefault() is not Dictionary<string, object> manifest)
+				{
+					throw new ManifestNotFoundException(path);
+				}
+				originalManifests[uri] = manifest;
+			}
+
+			var mergeOptions = ManifestMerger.MergeOptions.None;
+			foreach (string name in (operation.Get(nameof(ManifestMerger.MergeOptions)) as List<object>)?.OfType<string>() ?? [])
+			{
+				mergeOptions |= Enum.TryParse(name, out ManifestMerger.MergeOptions option) ? option : ManifestMerger.MergeOptions.None;
+			}
+
+			return new StandardizationItem
+			{
+				OriginalManifests = originalManifests,
+				ManifestToStandardize = originalManifests.Count > 1 && mergeOptions != ManifestMerger.MergeOptions.None
+					? ManifestMerger.MergeManifests(originalManifests.Values.ToList(), mergeOptions) : null,
+				Category = GlobalConstants.ManifestCategoryIdentifiers
+					.Where(pair => pair.Value == operation.Get(nameof(StandardizationItem.Category)) as string)
+					.Select(pair => (GlobalConstants.ManifestCategory?)pair.Key).FirstOrDefault(),
+			};
 		}
 
 		private static void Convert(List<string> inputPaths, List<string> outputPaths, string? inputFormatName, string outputFormatName)
