@@ -8,6 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using Claunia.PropertyList;
+using NORSANEX.Manifests.Serialization;
 using static NORSANEX.Manifests.GitHubRepositoryStatus;
 
 namespace NORSANEX.Manifests
@@ -34,6 +35,11 @@ namespace NORSANEX.Manifests
         /// a client per request.
         /// </summary>
         public static readonly HttpClient HttpClient = new HttpClient();
+        /// <summary>
+        /// Root of the raw-content host that downloads are made from (with a trailing slash); the
+        /// repository's "owner/repo/branch/" is resolved against it.
+        /// </summary>
+        public static Uri UserContentHostUri { get; set; } = new Uri("https://raw.githubusercontent.com/");
         public Uri RepositoryAddress { get; private set; }
         public string Branch;
         public Uri UserContentRootUri
@@ -42,7 +48,7 @@ namespace NORSANEX.Manifests
             {
                 if (RepositoryAddress.Host == "github.com" || RepositoryAddress.Host == "www.github.com")
                 {
-                    return new Uri(new Uri(new Uri("https://raw.githubusercontent.com/"), RepositoryAddress.PathAndQuery.Trim('/') + "/"), Branch.Trim('/') + "/");
+                    return new Uri(new Uri(UserContentHostUri, RepositoryAddress.PathAndQuery.Trim('/') + "/"), Branch.Trim('/') + "/");
                 }
 
                 // Any host other than github.com yields null, and every URI built from this root
@@ -548,7 +554,7 @@ namespace NORSANEX.Manifests
 
                 using (StreamWriter writer = new StreamWriter(LastUpdatesUri.LocalPath))
                 {
-                    await writer.WriteAsync(NSObject.Wrap(propertyList).ToXmlPropertyList());
+                    await writer.WriteAsync(NSObject.Wrap(PFMSerialization.PlistCompatibleDictionary(propertyList)).ToXmlPropertyList());
                 }
             }
         }
