@@ -175,7 +175,7 @@ namespace NORSANEX.Manifests.CLI
 					: new WorkRecord(inputPaths[i], Directory.GetCurrentDirectory(), null);
 				string outputPath = outputPaths.Count > 0
 					? record.OutputPath
-					: record.OutputPathSuggestingExtension($"{outputFormat.GetAttribute<FormatCommandLineNameAttribute>()!.CommandLineName}.{(outputFormat == OutputFormat.cydaTraJSON ? "json" : "plist")}");
+					: record.OutputPathSuggestingExtension($"{outputFormatName}.{(outputFormat == OutputFormat.cydaTraJSON ? "json" : "plist")}");
 				InputFormat inputFormat = givenInputFormat ?? DetectInputFormat(record);
 
 				try
