@@ -37,7 +37,7 @@ public class GitHubRepositoryTests
         Write(served + a, Manifest("com.example.a", "A1"));
         Write(served + b, Manifest("com.example.b", "B1"));
         Write(served + "Manifests/index", Index(("ManifestsApple", config, Day), ("ManifestsApple", a, Day), ("ManifestsApple", b, Day)));
-        using ContentServer server = ContentServer.Start(served + "../../..");
+        using ContentServer server = ContentServer.Start(served + "../../../");
         GitHubManifestRepository.UserContentHostUri = server.RootUri;
 
         var repository = new GitHubManifestRepository(new Uri(local), Address);

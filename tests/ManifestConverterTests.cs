@@ -76,6 +76,24 @@ public class ManifestConverterTests
     }
 
     [Fact]
+    public void KeepsAListedPlatformThatHasNoVersion()
+    {
+        string directory = PFMSerializationTests.TempDirectory();
+        string input = Path.Combine(directory, "com.example.app.plist"), output = Path.Combine(directory, "out.plist");
+        File.WriteAllText(input, PFMSerializationTests.Plist("""
+            <key>pfm_domain</key><string>com.example.app</string>
+            <key>pfm_platforms</key><array><string>macOS</string><string>iOS</string></array>
+            <key>pfm_macos_min</key><string>12.0</string>
+            """));
+
+        Assert.Equal((0, ""), Run("-f", "all-pfm", "-o", output, input));
+
+        var plist = (NSDictionary)PropertyListParser.Parse(output);
+        Assert.Equal(["iOS", "macOS"], ((NSDictionary)plist["pfmx_supported_oses"]).Keys.Order());
+        Assert.Equal(["iOS", "macOS"], ((NSArray)plist["pfm_platforms"]).Select(platform => platform.ToString()).Order());
+    }
+
+    [Fact]
     public void ErrorsPrintTheirMessageAndExitWithTheirCode()
     {
         string directory = PFMSerializationTests.TempDirectory();

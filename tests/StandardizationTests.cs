@@ -73,6 +73,26 @@ public class StandardizationTests
         Assert.Equal(["Configuration.plist", "com.example.a.plist"], Directory.GetFiles(std).Select(Path.GetFileName).Order(StringComparer.Ordinal));
     }
 
+    [Fact]
+    public async Task ChecksStartedTogetherRunOneAfterTheOther()
+    {
+        // Enough pool threads that the two checks can run side by side.
+        ThreadPool.SetMinThreads(8, 8);
+        string orig = TempDir();
+        Plist(orig + "config.plist", Manifest("Configuration", ("pfm_platforms", new object[] { "macOS" }), ("pfm_subkeys", new object[] { Key("Name") })));
+        for (int i = 0; i < 40; i++) Plist(orig + $"d{i}.plist", Manifest($"com.example.d{i}", ("pfm_subkeys", new object[] { Key("One") })));
+        string together = TempDir(), alone = TempDir();
+        var repository = new LocalManifestRepository(new Uri(together), new Uri(orig));
+
+        await Task.WhenAll(repository.CheckForUpdatesAndUpdateAsync(CancellationToken.None), repository.CheckForUpdatesAndUpdateAsync(CancellationToken.None));
+        await new LocalManifestRepository(new Uri(alone), new Uri(orig)).CheckForUpdatesAndUpdateAsync(CancellationToken.None);
+
+        Assert.Empty(repository.Status.Exceptions);
+        var files = Directory.GetFiles(alone, "*", SearchOption.AllDirectories).Select(path => Path.GetRelativePath(alone, path)).Order().ToList();
+        Assert.Equal(files, Directory.GetFiles(together, "*", SearchOption.AllDirectories).Select(path => Path.GetRelativePath(together, path)).Order());
+        Assert.All(files, file => Assert.Equal(File.ReadAllBytes(alone + file), File.ReadAllBytes(together + file)));
+    }
+
     [Theory]
     [InlineData(true, typeof(RepositoryOriginalFolderDoesNotExistException))]
     [InlineData(false, typeof(RepositoryOriginalFolderEmptyException))]

@@ -210,6 +210,8 @@ namespace NORSANEX.Manifests
         /// </summary>
         public async override Task CheckForUpdatesAndUpdateAsync(CancellationToken cancellationToken)
         {
+            using IDisposable runningCheck = await WaitForRunningCheckAsync();
+
             Status.IsCheckingForUpdates = true;
             Status.ValidationStatus = ValidationStatuses.NotValidated;
             Status.Exceptions.Clear();

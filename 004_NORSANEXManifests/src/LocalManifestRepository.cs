@@ -97,6 +97,8 @@ namespace NORSANEX.Manifests
 
         public async override Task CheckForUpdatesAndUpdateAsync(CancellationToken cancellationToken)
         {
+            using IDisposable runningCheck = await WaitForRunningCheckAsync();
+
             Status.IsCheckingForUpdates = true;
             Status.Exceptions.Clear();
 

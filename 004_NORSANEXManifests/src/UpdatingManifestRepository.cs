@@ -50,6 +50,7 @@ namespace NORSANEX.Manifests
         private readonly object updatesCheckLock = new object();
         private Task updatesCheck = Task.CompletedTask;
         private bool updatesCheckQueued;
+        private readonly SemaphoreSlim runningCheck = new SemaphoreSlim(1, 1);
 
         protected UpdatingManifestRepository(Uri localStorageRootDirectory)
         {
@@ -109,6 +110,21 @@ namespace NORSANEX.Manifests
                     return CheckForUpdatesAndUpdateAsync(CancellationToken.None);
                 }).Unwrap();
             }
+        }
+
+        /// <summary>
+        /// Waits for a check that is running, whoever started it; disposing the result lets the
+        /// next one start.
+        /// </summary>
+        protected async Task<IDisposable> WaitForRunningCheckAsync()
+        {
+            await runningCheck.WaitAsync();
+            return new RunningCheckRelease(runningCheck);
+        }
+
+        private sealed class RunningCheckRelease(SemaphoreSlim semaphore) : IDisposable
+        {
+            public void Dispose() => semaphore.Release();
         }
 
         public void SetStatusToNotUpdating(CancellationToken cancellationToken)

@@ -17,7 +17,7 @@ namespace RepositoryContentServer
 
         ContentServer(string folder, int port)
         {
-            rootFolder = Path.GetFullPath(folder);
+            rootFolder = Path.TrimEndingDirectorySeparator(Path.GetFullPath(folder));
             RootUri = new Uri($"http://127.0.0.1:{port}/");
             listener.Prefixes.Add(RootUri.AbsoluteUri);
         }

@@ -183,8 +183,9 @@ public class PFMSupportedOSSerialization
         var multiple = uniqueValue is bool uniqueBool ? (bool?) !uniqueBool : null;
         
         // If this subkey states nothing of its own, the parent instance is returned unchanged, so
-        // trimming later treats it as identical.
-        return ((introduced is null && deprecated is null && lastAvailable is null && supervised is null && userApprovedMDM is null && multiple is null && deviceChannel is null && userChannel is null)) ? parent : new SupportedOS(
+        // trimming later treats it as identical; with no parent, the listed platform is supported
+        // with no limits.
+        return ((introduced is null && deprecated is null && lastAvailable is null && supervised is null && userApprovedMDM is null && multiple is null && deviceChannel is null && userChannel is null) && parent is not null) ? parent : new SupportedOS(
             ResolveValueWithParent(introduced, parent?.Introduced),
             ResolveValueWithParent(deprecated, parent?.Deprecated),
             ResolveValueWithParent(lastAvailable, parent?.Removed),
