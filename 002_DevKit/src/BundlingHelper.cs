@@ -21,9 +21,10 @@ namespace DevKit
             var entryUri = new Uri(codebase);
             if (entryUri.Segments.Count() <= 0) return false;
 
-            // The last URI segment is the executable's file name.
+            // The last URI segment is the entry assembly's file name: on .NET, cydaTra.dll beside
+            // the cydaTra.exe host, so the names are compared without their extensions.
             var hostName = entryUri.Segments[entryUri.Segments.Count() - 1];
-            if (hostName == CydaTraExecutableName) return false;
+            if (Path.GetFileNameWithoutExtension(hostName) == Path.GetFileNameWithoutExtension(CydaTraExecutableName)) return false;
 
             // Resolving relative to the entry URI replaces its last segment, giving a sibling
             // path.
