@@ -68,7 +68,7 @@ namespace DevKit
         {
             try
             {
-                if (key == null)
+                if (assembly == null || key == null)
                 {
                     return null;
                 }
@@ -90,13 +90,12 @@ namespace DevKit
                 var extName = key + (ext != null && ext.Length > 0 ? "." + ext : "");
                 try
                 {
-                    // Only the first namespace segment is kept, so "App.Views" and "App.Models"
-                    // both probe "App.Properties.Resources" once.
-                    var namespaces = assembly.GetTypes().Select(t =>
+                    // Every leading part of a namespace is a root to probe, so "App.Views" probes
+                    // "App.Properties.Resources" and "App.Views.Properties.Resources", each once.
+                    var namespaces = assembly.GetTypes().SelectMany(t =>
                     {
-                        var ns = t.Namespace ?? "";
-                        var first = ns.IndexOf('.');
-                        return first == -1 ? ns : ns.Substring(0, first);
+                        var parts = (t.Namespace ?? "").Split('.');
+                        return Enumerable.Range(1, parts.Length).Select(n => string.Join(".", parts, 0, n));
                     }).Distinct();
                     foreach (var ns in namespaces)
                     {

@@ -9,7 +9,7 @@ namespace DevKit
     /// A named event with string properties that can round-trip through serialization.
     /// </summary>
     [Serializable]
-    public class BreadcrumbInfo
+    public class BreadcrumbInfo : ISerializable
     {
         public BreadcrumbInfo(string @event, Dictionary<string, string> properties)
         {

@@ -91,13 +91,8 @@ namespace DevKit
                 }
 
                 // An empty id means the event was not captured, so feedback, which needs an event
-                // id, is skipped.
-                if (id == SentryId.Empty)
-                {
-                    return;
-                }
-
-                if (Feedback is string feedback && feedback.Length > 0)
+                // id, is skipped; the window still closes below.
+                if (id != SentryId.Empty && Feedback is string feedback && feedback.Length > 0)
                 {
                     SentrySdk.CaptureFeedback(new SentryFeedback(feedback, associatedEventId: id));
                 }

@@ -345,7 +345,7 @@ namespace DevKit
                     var path = EventsFile;
                     if (path != null && path.Length > 0 && File.Exists(path))
                     {
-                        FileStream fileStream = new FileStream(path, FileMode.Open);
+                        using FileStream fileStream = new FileStream(path, FileMode.Open);
                         if (!IsOwnedByCurrentUser(fileStream))
                         {
                             fileStream.Dispose();
@@ -376,7 +376,7 @@ namespace DevKit
                     var path = ExceptionFile;
                     if (path != null && path.Length > 0 && File.Exists(path))
                     {
-                        FileStream fileStream = new FileStream(path, FileMode.Open);
+                        using FileStream fileStream = new FileStream(path, FileMode.Open);
                         if (!IsOwnedByCurrentUser(fileStream))
                         {
                             fileStream.Dispose();
@@ -512,17 +512,16 @@ namespace DevKit
         }
 
         /// <summary>
-        /// Matches English message text found in the stack trace, so localized systems may not
-        /// match.
+        /// Matches English message text, so localized systems may not match.
         /// </summary>
         public bool IsDiskSpaceException(Exception e)
         {
-            if (e.StackTrace?.Contains("There is not enough space on the disk.") ?? false)
+            if (e.Message?.Contains("There is not enough space on the disk.") ?? false)
             {
                 return true;
             }
 
-            if (e.InnerException?.StackTrace?.Contains("There is not enough space on the disk.") ?? false)
+            if (e.InnerException?.Message?.Contains("There is not enough space on the disk.") ?? false)
             {
                 return true;
             }

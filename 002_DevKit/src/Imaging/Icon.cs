@@ -96,9 +96,11 @@ namespace DevKit.Imaging
 			try {
 				var process = Process.GetCurrentProcess ();
 				var path = process.MainModule?.FileName;
-				if (path != null)
-					if (FromPath(path)?.ToImageSource () is ImageSource icon)
+				if (path != null) {
+					using var drawingIcon = FromPath (path);
+					if (drawingIcon?.ToImageSource () is ImageSource icon)
 						return icon;
+				}
 				return null;
 			} catch {
 			}
