@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text.RegularExpressions;
 using Xunit;
 using NORSANEX.Manifests;
@@ -103,7 +104,11 @@ public class AppleYAMLTests
     [InlineData("<dictionary>", "{a: 1}", null)]
     public void ConvertsDefaultsToKeyType(string type, string yamlDefault, object? expected)
     {
+        // YAML numbers read the same under a culture with comma decimals.
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         var key = Key(Model($"- {{key: K, type: '{type}', default: {yamlDefault}}}"), "K");
+        CultureInfo.CurrentCulture = culture;
 
         Assert.Equal((type.Trim('<', '>'), expected), (key.DataType.ToString()!.ToLowerInvariant(), key.DefaultValue));
     }
@@ -176,10 +181,24 @@ public class AppleYAMLTests
         Assert.Equal("17.0", parent.SupportedOSes![OS.iOS]!.Introduced);
     }
 
+    [Fact]
+    public void SupportedOSEntriesLoadedSeparatelyCompareByValue()
+    {
+        const string yaml = "payload: {payloadtype: com.example, supportedOS: {iOS: {introduced: '16.0', allowed-scopes: [system], "
+            + "sharedipad: {mode: allowed, allowed-scopes: [user]}, userenrollment: {mode: allowed}}}}";
+        var first = ManifestLoader.LoadAppleYAML(yaml).Payload!.SupportedOSes!;
+        var second = ManifestLoader.LoadAppleYAML(yaml).Payload!.SupportedOSes!;
+
+        Assert.True(first.Equals(second));
+        second.iOS!.SharedIPad!.AllowedScopes = ["system"];
+        Assert.False(first.Equals(second));
+    }
+
     [Theory]
     [InlineData("payloadkeys: [{key: A", "Could not parse bad.yaml as an Apple YAML Schema.")]
     [InlineData("payloadkeys: {key: A}", "Could not parse bad.yaml as an Apple YAML Schema.")]
     [InlineData("payloadkeys: [{key: A, repetition: {min: x}}]", "Could not parse bad.yaml as an Apple YAML Schema.")]
+    [InlineData("payloadkeys: [{key: A, type: <string>, valuetype: bogus}]", "Could not parse bad.yaml as an Apple YAML Schema.")]
     [InlineData(null, "Failed to load input manifest bad.yaml.")]
     public void ReportsAFileThatCannotBeReadAsASchema(string? content, string message)
     {

@@ -217,4 +217,55 @@ public class PFMSerializationTests
         manifest.Subkeys[0].DefaultValue = new object();
         Assert.Throws<PFMSerializationTypeEncounteredNotJSONCompatible>(() => PFMSerialization.SerializeToJSONString(manifest));
     }
+
+    [Fact]
+    public void ProfileCreatorVersionKeysGiveDeprecationAndRemoval()
+    {
+        var supportedOSes = Read("""
+            <key>pfm_domain</key><string>com.example</string><key>pfm_platforms</key><array><string>iOS</string></array>
+            <key>pfm_ios_min</key><string>16.0</string><key>pfm_ios_deprecated</key><string>17.0</string><key>pfm_ios_max</key><string>26.0.1</string>
+            """).SupportedOSes!;
+
+        Assert.Equal("26.1.0", supportedOSes[SupportedOSes.Models.iOS]!.Removed);
+        Assert.Equal((false, true), (supportedOSes.DeprecatedOn(SupportedOSes.Models.iOS, "16.4"), supportedOSes.DeprecatedOn(SupportedOSes.Models.iOS, "17.0")));
+        Assert.Equal((false, true), (supportedOSes.RemovedFrom(SupportedOSes.Models.iOS, "26.0.1"), supportedOSes.RemovedFrom(SupportedOSes.Models.iOS, "26.1")));
+    }
+
+    [Fact]
+    public void RangeListTitlesThatDoNotPairWithTheListAreKept()
+    {
+        var manifest = Read("""
+            <key>pfm_domain</key><string>com.example</string><key>pfm_subkeys</key><array><dict>
+            <key>pfm_name</key><string>Mode</string><key>pfm_type</key><string>string</string>
+            <key>pfm_range_list</key><array><string>a</string><string>b</string></array>
+            <key>pfm_range_list_titles</key><array><string>Only</string></array></dict></array>
+            """);
+
+        Assert.Contains("<string>Only</string>", PFMSerialization.SerializeToXMLPlistString(manifest));
+    }
+
+    [Fact]
+    public void NestedNullsAreDroppedAndURIsWrittenInEitherFormat()
+    {
+        var manifest = new Manifest { Domain = "com.example" };
+        manifest.AddSubkey(new KeySchema { Name = "Server", DefaultValue = new Dictionary<string, object?> { ["Host"] = "h", ["Port"] = null } });
+        manifest.AddSubkey(new KeySchema { Name = "Link", DefaultValue = new Uri("https://example.com/a") });
+
+        string plist = PFMSerialization.SerializeToXMLPlistString(manifest);
+        Assert.Contains("<key>Host</key>", plist);
+        Assert.DoesNotContain("Port", plist);
+        Assert.Contains("\"https://example.com/a\"", PFMSerialization.SerializeToJSONString(manifest));
+    }
+
+    [Fact]
+    public void PlistHelpersReplaceEntriesAndFindNoMissingSubkey()
+    {
+        var dictionary = new NSDictionary { { "a", 1 }, { "b", 2 } };
+        dictionary.AddEntriesFromDictionary(new NSDictionary { { "b", 3 } });
+        Assert.Equal(3, ((NSNumber)dictionary["b"]).ToInt());
+
+        var subkeys = new NSArray(new NSDictionary { { "pfm_name", "A" } });
+        Assert.NotNull(subkeys.GetSubkey("A"));
+        Assert.Null(subkeys.GetSubkey("B"));
+    }
 }

@@ -125,4 +125,27 @@ public class StandardizationTests
         Assert.Null(repository.IconDataForDomain("com.y"));
         Assert.Equal(later, (await repository.FindMostRecentModificationDate()).ToUniversalTime());
     }
+
+    [Fact]
+    public void NewChildrenOfAMergedSubkeyTakeThatSubkeysPlatforms()
+    {
+        var target = Manifest("com.m", ("pfm_platforms", new List<object> { "iOS", "macOS" }), ("pfm_subkeys", new List<object> { Key("Server") }));
+        var source = Manifest("com.m", ("pfm_platforms", new List<object> { "iOS", "macOS" }),
+            ("pfm_subkeys", new List<object> { Key("Server", ("pfm_platforms", new List<object> { "macOS" }), ("pfm_subkeys", new List<object> { Key("Host") })) }));
+
+        var server = (Dictionary<string, object>)((List<object>)DomainMerger.MergeManifests([target, source])["pfm_subkeys"]).Single();
+
+        Assert.Equal(["macOS"], (List<object>)((Dictionary<string, object>)((List<object>)server["pfm_subkeys"]).Single())["pfm_platforms"]);
+    }
+
+    [Fact]
+    public void SettingsKeepTheirIconDirectoriesAndCompareThemByValue()
+    {
+        var settings = new StandardizationSettings { SortOrder = ["com.a"], IconSearchDirectories = [new Uri("/icons/")] };
+
+        var readBack = StandardizationSettings.FromPropertyList(settings.ToPropertyList());
+
+        Assert.Equal("/icons/", Assert.Single(readBack.IconSearchDirectories!).OriginalString);
+        Assert.True(new StandardizationSettings { SortOrder = ["com.a"], IconSearchDirectories = [new Uri("/icons/")] }.Equals(settings));
+    }
 }

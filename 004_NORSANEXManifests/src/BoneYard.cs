@@ -15,9 +15,9 @@ public class BoneYard
     {
         // Only the first loaded manifest is used, and First throws if none are returned.
         var manifest = Utilities.LoadManifests([inputUri]).First();
-        // pfm_name is always copied by GetSubkeySkeleton, so it is removed from the kept set; the
-        // same set is then applied at every nesting level.
-        var except = keeping != null ? new HashSet<string>(keeping.Except(new HashSet<string> { "pfm_name", "pfm_subkey" })) : null;
+        // pfm_name and pfm_subkeys are always set by GetSubkeySkeleton, so they are removed from
+        // the kept set; the same set is then applied at every nesting level.
+        var except = keeping != null ? new HashSet<string>(keeping.Except(new HashSet<string> { "pfm_name", "pfm_subkeys" })) : null;
 
         return GetSubkeySkeleton(manifest, except);
     }
@@ -38,8 +38,7 @@ public class BoneYard
             if (subkeysObj is List<object> subkeysList)
                 skeleton["pfm_subkeys"] = GetSubkeySkeletons(subkeysList.OfType<Dictionary<string, object>>().ToList(), keeping);
 
-        // Kept keys are copied after pfm_name and pfm_subkeys, so a kept pfm_subkeys overwrites
-        // the reduced children with the original value.
+        // Kept keys are copied after pfm_name and pfm_subkeys.
         if (keeping != null)
             foreach (var key in keeping)
                 if (subkey.TryGetValue(key, out var value))

@@ -334,9 +334,8 @@ namespace NORSANEX.Manifests
 
                             // Now add the source subkeys back to the target since nothing exists at this level.
                             var subkeys = sourceSubkeys.ToList();
-                            // This uses the parent platforms rather than requestedPlatforms, so
-                            // children inherit the parent set, not this subkey's set.
-                            AddPlatformsToSubkeysRecursively(subkeys, sourceParentPlatforms);
+                            // Children inherit this subkey's set, not the parent's.
+                            AddPlatformsToSubkeysRecursively(subkeys, requestedPlatforms);
 
                             targetSubkey[kvp.Key] = subkeys;
                         }

@@ -306,7 +306,7 @@ namespace NORSANEX.Manifests
                 throw new RepositoryNoGitHubIndexUriException();
             }
 
-            HttpResponseMessage response = await HttpClient.GetAsync(theManifestsIndexUri);
+            using HttpResponseMessage response = await HttpClient.GetAsync(theManifestsIndexUri);
             if (!response.IsSuccessStatusCode)
             {
                 if(response.StatusCode == System.Net.HttpStatusCode.NotFound)
@@ -424,14 +424,14 @@ namespace NORSANEX.Manifests
                 return;
             }
 
-            HttpResponseMessage response = await HttpClient.GetAsync(downloadAddress, cancellationToken);
+            using HttpResponseMessage response = await HttpClient.GetAsync(downloadAddress, cancellationToken);
             if (!response.IsSuccessStatusCode)
             {
                 // A failed file download is skipped silently, and the other downloads continue.
                 return;
             }
 
-            Stream contentStream = await response.Content.ReadAsStreamAsync();
+            using Stream contentStream = await response.Content.ReadAsStreamAsync();
             Uri savingDirectoryUri = new Uri(Utilities.FastenDirectoryPath(Path.GetDirectoryName(savingLocation.LocalPath)));
             if (!Directory.Exists(savingDirectoryUri.LocalPath))
             {
@@ -496,8 +496,7 @@ namespace NORSANEX.Manifests
                         entryVersion = (long)version;
                     }
 
-                    // indexDomain gets the inner key, not the outer domain key.
-                    IndexItem entry = new IndexItem { indexDomain = pathEntryDictionaryPair.Key, Modified = entryModified, Path = entryPath, Version = entryVersion };
+                    IndexItem entry = new IndexItem { indexDomain = entryDomainDictionaryPair.Key, Modified = entryModified, Path = entryPath, Version = entryVersion };
                     processedIndex.Add(entry);
                 }
             }

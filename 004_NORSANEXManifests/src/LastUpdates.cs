@@ -52,7 +52,8 @@ namespace NORSANEX.Manifests
 		/// </summary>
 		public bool Equals(LastUpdates? other)
 		{
-			return this.UpdateTime == other.UpdateTime
+			return other is not null
+				&& this.UpdateTime == other.UpdateTime
 				&& this.UpdateResultsItems.Equals(other.UpdateResultsItems);
 		}
 		

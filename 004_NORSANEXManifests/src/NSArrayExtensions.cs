@@ -17,9 +17,8 @@ public static class NSArrayExtensions
     /// Get a specific subkey by searching on its pfm_name key.
     public static NSDictionary? GetSubkey(this NSArray array, NSString subkeyName)
     {
-        // First throws when no element matches, so null comes back only if the match is not an
-        // NSDictionary, which the predicate rules out.
-        return array.First(subkey =>
+        // Null when no element matches.
+        return array.FirstOrDefault(subkey =>
         {
             if (subkey is NSDictionary subkeyDict)
                 if (subkeyDict.Get("pfm_name") is NSString name)

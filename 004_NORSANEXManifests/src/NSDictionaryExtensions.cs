@@ -8,9 +8,9 @@ public static class NSDictionaryExtensions
     /// Takes all of the entries from <see cref="otherDictionary"/> and adds them to the <see cref="baseDictionary"/>.
     public static void AddEntriesFromDictionary(this NSDictionary baseDictionary, NSDictionary otherDictionary)
     {
-        // Add is given each entry from the other dictionary.
+        // An entry whose key the base already holds replaces the base's value.
         foreach (var otherEntry in otherDictionary)
-            baseDictionary.Add(otherEntry);
+            baseDictionary[otherEntry.Key] = otherEntry.Value;
     }
 
     /// The dictionary's values as <see cref="ToManifestObject"/> gives them.

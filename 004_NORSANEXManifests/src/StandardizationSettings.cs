@@ -41,9 +41,9 @@ namespace NORSANEX.Manifests
 
 		public static StandardizationSettings FromPropertyList(Dictionary<string, object> propertyList)
 		{
-			// A list read back as List<object> fails this cast and yields null, so icon
-			// directories only load when the list is already typed as strings.
-			var iconSearchDirectoriesStrings = propertyList.Get(nameof(IconSearchDirectories)) as List<string>;
+			// The list is read back as List<object>, as ToPropertyList writes it; non-strings are
+			// skipped.
+			var iconSearchDirectoriesStrings = (propertyList.Get(nameof(IconSearchDirectories)) as List<object>)?.OfType<string>();
 			// Paths that do not parse as a Uri are skipped instead of failing the load.
 			var iconSearchDirectories = iconSearchDirectoriesStrings?.Select(path => Uri.TryCreate(path, UriKind.RelativeOrAbsolute, out Uri? uri) ? uri : null)?.OfType<Uri>()?.ToList();
 			var supportSearchDirectoryStrings = propertyList.Get(nameof(SupportSearchDirectory)) as string;
@@ -64,16 +64,15 @@ namespace NORSANEX.Manifests
 		}
 		
 		/// <summary>
-		/// Sort order is compared element by element, but icon directories and the support
-		/// directory use operator equality, so the directory list counts as equal only when it is
-		/// the same list instance.
+		/// Sort order and icon directories are compared element by element, the support directory
+		/// with Uri equality.
 		/// </summary>
 		public bool Equals(StandardizationSettings other)
 		{
 			return this.HidePayloadTopLevelKeys == other.HidePayloadTopLevelKeys
 				&& Utilities.SequencesEqualOrBothNull(this.SortOrder, other.SortOrder)
 				&& this.ScrubThirdPartyPlaceholders == other.ScrubThirdPartyPlaceholders
-				&& this.IconSearchDirectories == other.IconSearchDirectories
+				&& Utilities.SequencesEqualOrBothNull(this.IconSearchDirectories, other.IconSearchDirectories)
 				&& this.SupportSearchDirectory == other.SupportSearchDirectory
 				&& this.SupportVersion == other.SupportVersion;
 		}

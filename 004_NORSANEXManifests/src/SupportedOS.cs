@@ -143,20 +143,19 @@ namespace NORSANEX.Manifests {
         }
 
         /// <summary>
-        /// This check compares against Introduced, not Deprecated, just as RemovedOnOrBeforeVersion
-        /// does.
+        /// True when Deprecated is at or before the version; a missing Deprecated gives false.
         /// </summary>
         public bool DeprecatedOnOrBeforeVersion(string onOrBeforeVersion) {
             if (string.IsNullOrEmpty(onOrBeforeVersion)) {
                 return true;
             }
 
-            var introduced = Introduced;
-            if (introduced == null || string.IsNullOrEmpty(introduced)) {
+            var deprecated = Deprecated;
+            if (deprecated == null || string.IsNullOrEmpty(deprecated)) {
                 return false;
             }
 
-            return Utilities.CompareVersionStrings(introduced, onOrBeforeVersion) == Utilities.ComparisonResult.OrderedDescending;
+            return Utilities.CompareVersionStrings(deprecated, onOrBeforeVersion) != Utilities.ComparisonResult.OrderedDescending;
         }
 
         public bool RemovedOnOrBeforeVersion(string onOrBeforeVersion) {
@@ -164,12 +163,12 @@ namespace NORSANEX.Manifests {
                 return true;
             }
 
-            var introduced = Introduced;
-            if (introduced == null || string.IsNullOrEmpty(introduced)) {
+            var removed = Removed;
+            if (removed == null || string.IsNullOrEmpty(removed)) {
                 return false;
             }
 
-            return Utilities.CompareVersionStrings(introduced, onOrBeforeVersion) == Utilities.ComparisonResult.OrderedDescending;
+            return Utilities.CompareVersionStrings(removed, onOrBeforeVersion) != Utilities.ComparisonResult.OrderedDescending;
         }
 
         /// <summary>

@@ -257,13 +257,13 @@ namespace NORSANEX.Manifests
 										case "real":
 											if ((subkeyRangeListValue as Double?) is Double doubleKey)
 											{
-												// ToString uses the current culture, so a real key
-												// such as 1.5 may come out as "1,5" on some systems.
-												subkeyRangeListValueKey = doubleKey.ToString();
+												// The invariant culture keeps a real key such as 1.5
+												// as "1.5" on every system.
+												subkeyRangeListValueKey = doubleKey.ToString(System.Globalization.CultureInfo.InvariantCulture);
 											}
 											else if ((subkeyRangeListValue as float?) is float floatKey)
 											{
-												subkeyRangeListValueKey = floatKey.ToString();
+												subkeyRangeListValueKey = floatKey.ToString(System.Globalization.CultureInfo.InvariantCulture);
 											}
 											break;
 										case "boolean":

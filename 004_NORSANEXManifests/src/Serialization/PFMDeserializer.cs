@@ -723,6 +723,7 @@ internal class PFMDeserializer
 					if (keyValuePair.Value.ToManifestObject() is not List<object> titleList) continue;
 					
 					foundRangeListTitles = titleList.OfType<string>().ToList();
+					(unprocessedManifestKeySet ??= new HashSet<string>()).Add(keyValuePair.Key);
 					continue;
 				}
 
@@ -925,8 +926,8 @@ internal class PFMDeserializer
 							}
 
 							if (prettyRangeList.Count() > 0) {
-								// The set holds this key only if it was also stored as unprocessed
-								// elsewhere. When no set was created, the call does nothing.
+								// The titles were kept as unprocessed when read; they are now
+								// the pretty range list.
 								unprocessedManifestKeySet?.Remove("pfm_range_list_titles");
 								keySchema.PrettyRangeList = prettyRangeList.ToImmutableDictionary();
 							}

@@ -272,7 +272,7 @@ namespace NORSANEX.Manifests.Serialization
 		internal static string? StringRepresentationForRangeListItem(object rangeListItem, KeySchema.DataTypes valueType) => valueType switch {
 			KeySchema.DataTypes.String => rangeListItem as string,
 			KeySchema.DataTypes.Integer => ((rangeListItem as long?)?.ToString() ?? (rangeListItem as int?)?.ToString()) as string,
-			KeySchema.DataTypes.Real => ((rangeListItem as double?)?.ToString() ?? (rangeListItem as float?)?.ToString()) as string,
+			KeySchema.DataTypes.Real => ((rangeListItem as double?)?.ToString(System.Globalization.CultureInfo.InvariantCulture) ?? (rangeListItem as float?)?.ToString(System.Globalization.CultureInfo.InvariantCulture)) as string,
 			KeySchema.DataTypes.Boolean => rangeListItem is bool boolVal ? (boolVal ? "true" : "false") as string : null,
 			_ => null
 		};
@@ -333,7 +333,8 @@ namespace NORSANEX.Manifests.Serialization
 			Uri val => val.AbsoluteUri,
 
 			// These cases might not actually be needed in practice, since we should've hit the IDictionary case:
-			IDictionary<string, object?> sd => sd.ToDictionary(
+			// Null values are dropped, as PlistCompatibleDictionary drops them.
+			IDictionary<string, object?> sd => sd.Where(kvp => kvp.Value != null).ToDictionary(
 				kvp => kvp.Key,
 				kvp => PlistCompatibleObject(kvp.Value!)
 			),
@@ -431,6 +432,7 @@ namespace NORSANEX.Manifests.Serialization
 			bool val => val,
 
 			string val => val as string,
+			Uri val => val.AbsoluteUri,
 
 			// Data is serialized as a base64 string.
 			ICollection<byte> val => Convert.ToBase64String(val as byte[] ?? val.ToArray()),

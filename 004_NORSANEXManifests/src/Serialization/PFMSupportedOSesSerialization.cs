@@ -247,8 +247,7 @@ public class PFMSupportedOSesSerialization
 		}
 		else
 		{
-			// This aliases the parent's own AllModels set, so the removals below act on that set
-			// directly rather than on a copy.
+			// AllModels is a fresh copy, so the removals below leave the parent untouched.
 			planInstanceModels = parentModels;
 			if (subkey.Get("pfm_n_platforms") is List<object> excludedPlatforms)
 			{

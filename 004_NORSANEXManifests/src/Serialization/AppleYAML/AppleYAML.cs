@@ -598,9 +598,8 @@ namespace NORSANEX.Manifests.Serialization.AppleYAML {
 
                 case KeySchema.DataTypes.Integer:
 
-                    // Parsing uses the current culture, so separators in the YAML text are read
-                    // per that culture.
-                    if (long.TryParse(yamlString, out long lResult)) {
+                    // YAML numbers are culture-free, so the invariant culture reads them.
+                    if (long.TryParse(yamlString, CultureInfo.InvariantCulture, out long lResult)) {
 
                         return lResult;
                     }
@@ -608,9 +607,8 @@ namespace NORSANEX.Manifests.Serialization.AppleYAML {
 
                 case KeySchema.DataTypes.Real:
 
-                    // Current culture is used here too; under a culture with comma decimals, 1.5
-                    // may not parse as expected.
-                    if (double.TryParse(yamlString, out double dResult)) {
+                    // The invariant culture here too, so 1.5 stays 1.5 under comma decimals.
+                    if (double.TryParse(yamlString, CultureInfo.InvariantCulture, out double dResult)) {
 
                         return dResult;
                     }

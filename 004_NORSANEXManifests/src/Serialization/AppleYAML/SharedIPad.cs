@@ -52,7 +52,7 @@ namespace NORSANEX.Manifests.Serialization.AppleYAML
                 Mode == other.Mode &&
                 DeviceChannel == other.DeviceChannel &&
                 UserChannel == other.UserChannel &&
-                AllowedScopes == other.AllowedScopes;
+                System.Collections.StructuralComparisons.StructuralEqualityComparer.Equals(AllowedScopes, other.AllowedScopes);
 
         public Manifests.SharedIPad ToModel()
         {

@@ -88,9 +88,8 @@ namespace NORSANEX.Manifests.Serialization.AppleYAML
 
             if (other is null) return false;
 
-            // The nested SharedIPad and UserEnrollment, and both arrays, are compared with ==,
-            // which checks references. Two separately loaded entries with equal contents in these
-            // fields do not compare equal.
+            // The nested SharedIPad and UserEnrollment are compared by their Equals, and both
+            // arrays element by element, so separately loaded equal entries compare equal.
             return this.Introduced == other.Introduced &&
                 this.Deprecated == other.Deprecated &&
                 this.Removed == other.Removed &&
@@ -100,12 +99,12 @@ namespace NORSANEX.Manifests.Serialization.AppleYAML
                 this.RequiresDEP == other.RequiresDEP &&
                 this.UserApprovedMDM == other.UserApprovedMDM &&
                 this.AllowManualInstall == other.AllowManualInstall &&
-                this.SharedIPad == other.SharedIPad &&
-                this.UserEnrollment == other.UserEnrollment &&
+                System.Collections.Generic.EqualityComparer<SharedIPad>.Default.Equals(this.SharedIPad, other.SharedIPad) &&
+                System.Collections.Generic.EqualityComparer<UserEnrollment>.Default.Equals(this.UserEnrollment, other.UserEnrollment) &&
                 this.AlwaysSkippable == other.AlwaysSkippable &&
                 this.Multiple == other.Multiple &&
-                this.AllowedEnrollments == other.AllowedEnrollments &&
-                this.AllowedScopes == other.AllowedScopes;
+                System.Collections.StructuralComparisons.StructuralEqualityComparer.Equals(this.AllowedEnrollments, other.AllowedEnrollments) &&
+                System.Collections.StructuralComparisons.StructuralEqualityComparer.Equals(this.AllowedScopes, other.AllowedScopes);
         }
 
         /// <summary>

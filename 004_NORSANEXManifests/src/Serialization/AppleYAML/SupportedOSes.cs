@@ -29,13 +29,13 @@ namespace NORSANEX.Manifests.Serialization.AppleYAML
                 return true;
             }
 
-            // object.Equals compares null properties on both sides as equal, and otherwise calls
-            // SupportedOS.Equals.
-            return object.Equals(iOS, other.iOS) &&
-                        object.Equals(macOS, other.macOS) &&
-                        object.Equals(tvOS, other.tvOS) &&
-                        object.Equals(visionOS, other.visionOS) &&
-                        object.Equals(watchOS, other.watchOS);
+            // The default comparer takes null properties on both sides as equal, and otherwise
+            // calls SupportedOS.Equals.
+            return EqualityComparer<SupportedOS>.Default.Equals(iOS, other.iOS) &&
+                        EqualityComparer<SupportedOS>.Default.Equals(macOS, other.macOS) &&
+                        EqualityComparer<SupportedOS>.Default.Equals(tvOS, other.tvOS) &&
+                        EqualityComparer<SupportedOS>.Default.Equals(visionOS, other.visionOS) &&
+                        EqualityComparer<SupportedOS>.Default.Equals(watchOS, other.watchOS);
         }
 
         public Manifests.SupportedOSes? ToModel(Manifests.SupportedOSes? parent = null)

@@ -7,7 +7,8 @@ public static class ValueTypeExtensions
 {
     public static ValueType? FromYAMLValue(string? yamlValue)
     {
-        // Only checked in Debug builds. In Release a null or empty value goes on to the lookup.
+        // Only checked in Debug builds. In Release a null or empty value goes on to the lookup,
+        // which matches no case and gives null.
         System.Diagnostics.Debug.Assert(!string.IsNullOrEmpty(yamlValue));
 
         var valueType = YAMLValueAttribute.GetEnumCaseForYAMLValue<ValueType>(yamlValue);
@@ -33,10 +34,9 @@ internal class YAMLValueAttribute : System.Attribute
     /// <summary>
     /// This is a linear search over the enum's cases for one whose YAMLValue attribute matches
     /// exactly. A case without the attribute never matches a non-null value. With no match it
-    /// returns default(TEnum), the enum's zero value, which looks the same as a real match on that
-    /// case.
+    /// returns null.
     /// </summary>
-    internal static TEnum GetEnumCaseForYAMLValue<TEnum>(string value) where TEnum : System.Enum
+    internal static TEnum? GetEnumCaseForYAMLValue<TEnum>(string? value) where TEnum : struct, System.Enum
     {
         var values = System.Enum.GetValues(typeof(TEnum)).OfType<TEnum>();
 
@@ -50,6 +50,6 @@ internal class YAMLValueAttribute : System.Attribute
             }
         }
 
-        return default(TEnum);
+        return null;
     }
 }
