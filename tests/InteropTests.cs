@@ -46,15 +46,17 @@ public class InteropTests
     }
 
     [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void DecodesVersionIdNameAndContent(bool wndProc)
+    [InlineData(false, 3u)]
+    [InlineData(true, 3u)]
+    [InlineData(false, 0x01020304u)]
+    [InlineData(true, 0x01020304u)]
+    public void DecodesVersionIdNameAndContent(bool wndProc, uint id)
     {
-        var data = Layout(CopyDataMessage.ClassVersion, 3, "Activation", @"C:\Temp\Größe ü.txt");
+        var data = Layout(CopyDataMessage.ClassVersion, id, "Activation", @"C:\Temp\Größe ü.txt");
 
         var m = Decode(wndProc, data, data.Length);
 
-        Assert.Equal((CopyDataMessage.ClassVersion, 3u, "Activation", @"C:\Temp\Größe ü.txt"), m);
+        Assert.Equal((CopyDataMessage.ClassVersion, id, "Activation", @"C:\Temp\Größe ü.txt"), m);
     }
 
     [Theory]

@@ -79,7 +79,7 @@ namespace NORSANEX.Interop
             replyParams.Version = data[0];
 
             // BYTES 0x1-0x4 -- Id
-            replyParams.Id = ((uint)(data[4]) << 3) + ((uint)(data[3]) << 2) + ((uint)(data[2]) << 1) + (uint)data[1];
+            replyParams.Id = ((uint)(data[4]) << 24) + ((uint)(data[3]) << 16) + ((uint)(data[2]) << 8) + (uint)data[1];
 
             // BYTES 0x5 to HEADER_SIZE -- Name
             replyParams.Name = Encoding.Unicode.GetString(data, 5, CopyDataMessage.NameSize).Replace("\0", "");
@@ -108,9 +108,9 @@ namespace NORSANEX.Interop
 
             // BYTES 0x1-0x4 -- Id
             data[1] = (byte)((Id & 0x000000FF));
-            data[2] = (byte)((Id & 0x0000FF00) >> 1);
-            data[3] = (byte)((Id & 0x00FF0000) >> 2);
-            data[4] = (byte)((Id & 0xFF000000) >> 3);
+            data[2] = (byte)((Id & 0x0000FF00) >> 8);
+            data[3] = (byte)((Id & 0x00FF0000) >> 16);
+            data[4] = (byte)((Id & 0xFF000000) >> 24);
 
             // BYTES 0x5 to HEADER_SIZE -- Name
             foreach (byte chr in Encoding.Unicode.GetBytes(Name ?? "(null)"))

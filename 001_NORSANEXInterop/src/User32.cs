@@ -36,7 +36,7 @@ namespace NORSANEX.Interop
         [DllImport("user32.dll", CharSet = CharSet.Auto)]
         public static extern IntPtr SendMessage(IntPtr hWnd, User32.WMSG msg, IntPtr wParam, IntPtr lParam);
 
-        [DllImport("user32.dll")]
+        [DllImport("user32.dll", EntryPoint = "ShowWindow")]
         public static extern bool _ShowWindow(IntPtr hwnd, int nCmdShow);
 
         [DllImport("USER32.DLL")]

@@ -118,14 +118,13 @@ namespace NORSANEX.Interop.WndProc
             // The version byte is stored as received and is not compared with ClassVersion here,
             // so callers must check it themselves.
             rtn.Version = cpybytes[0];
-            // Each byte is shifted by 0, 1, 2 and 3 bits, not by 8, 16 and 24. This matches how
-            // SendMessage packs the id, so the two sides round-trip only while both keep these
-            // shifts. With four built-in ids (0 to 3), only byte 1 is nonzero.
+            // The id is little-endian: each byte is shifted by 0, 8, 16 and 24 bits, as SendMessage
+            // packs it.
             rtn.Id = (uint)(
                 (cpybytes[1] << 0)
-                + (cpybytes[2] << 1)
-                + (cpybytes[3] << 2)
-                + (cpybytes[4] << 3));
+                + (cpybytes[2] << 8)
+                + (cpybytes[3] << 16)
+                + (cpybytes[4] << 24));
             // The name field is a fixed 130 bytes, and padding nulls are stripped from it.
             // Embedded nulls are removed as well.
             rtn.Name = Encoding.Unicode.GetString(cpybytes, VersionSize + IdSize, NameSize).Replace("\0", "");
@@ -167,9 +166,9 @@ namespace NORSANEX.Interop.WndProc
             cpybytes[1] = (byte)((Id & 0x000000FF) >> 0);
             // These shifts mirror the decoding in DataMessageFromCopyDataStruct, and both must
             // change together to stay compatible with each other.
-            cpybytes[2] = (byte)((Id & 0x0000FF00) >> 1);
-            cpybytes[3] = (byte)((Id & 0x00FF0000) >> 2);
-            cpybytes[4] = (byte)((Id & 0xFF000000) >> 3);
+            cpybytes[2] = (byte)((Id & 0x0000FF00) >> 8);
+            cpybytes[3] = (byte)((Id & 0x00FF0000) >> 16);
+            cpybytes[4] = (byte)((Id & 0xFF000000) >> 24);
             // The name starts at byte 5, right after the version and id. The buffer is
             // zero-filled, so an unused name tail stays null.
             runningCount = VersionSize + IdSize;
