@@ -99,8 +99,8 @@ namespace NORSANEX.Manifests.Serialization.AppleYAML
                 this.RequiresDEP == other.RequiresDEP &&
                 this.UserApprovedMDM == other.UserApprovedMDM &&
                 this.AllowManualInstall == other.AllowManualInstall &&
-                System.Collections.Generic.EqualityComparer<SharedIPad>.Default.Equals(this.SharedIPad, other.SharedIPad) &&
-                System.Collections.Generic.EqualityComparer<UserEnrollment>.Default.Equals(this.UserEnrollment, other.UserEnrollment) &&
+                EqualityComparer<SharedIPad>.Default.Equals(this.SharedIPad, other.SharedIPad) &&
+                EqualityComparer<UserEnrollment>.Default.Equals(this.UserEnrollment, other.UserEnrollment) &&
                 this.AlwaysSkippable == other.AlwaysSkippable &&
                 this.Multiple == other.Multiple &&
                 System.Collections.StructuralComparisons.StructuralEqualityComparer.Equals(this.AllowedEnrollments, other.AllowedEnrollments) &&
