@@ -52,7 +52,7 @@ namespace NORSANEX.Manifests.Serialization.AppleYAML
                 Mode == other.Mode &&
                 DeviceChannel == other.DeviceChannel &&
                 UserChannel == other.UserChannel &&
-                System.Collections.StructuralComparisons.StructuralEqualityComparer.Equals(AllowedScopes, other.AllowedScopes);
+                Utilities.SequencesEqualOrBothNull(AllowedScopes, other.AllowedScopes);
 
         public Manifests.SharedIPad ToModel()
         {

@@ -103,8 +103,8 @@ namespace NORSANEX.Manifests.Serialization.AppleYAML
                 EqualityComparer<UserEnrollment>.Default.Equals(this.UserEnrollment, other.UserEnrollment) &&
                 this.AlwaysSkippable == other.AlwaysSkippable &&
                 this.Multiple == other.Multiple &&
-                System.Collections.StructuralComparisons.StructuralEqualityComparer.Equals(this.AllowedEnrollments, other.AllowedEnrollments) &&
-                System.Collections.StructuralComparisons.StructuralEqualityComparer.Equals(this.AllowedScopes, other.AllowedScopes);
+                Utilities.SequencesEqualOrBothNull(this.AllowedEnrollments, other.AllowedEnrollments) &&
+                Utilities.SequencesEqualOrBothNull(this.AllowedScopes, other.AllowedScopes);
         }
 
         /// <summary>
