@@ -1,4 +1,3 @@
-using NORSANEX.Interop.WndProc;
 using System;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -89,7 +88,6 @@ namespace NORSANEX.Interop.WndProc
             {
                 throw new ArgumentException("Version '" + ClassVersion + "' of CopyDataMessage does not allow message names greater than " + NameMaxLength + " characters...");
             }
-            return;
         }
 
         /// <summary>
@@ -158,7 +156,6 @@ namespace NORSANEX.Interop.WndProc
             int contentLen = ((content ?? "(none)").Length + 1) * sizeof(char); // Adding one for the null unicode char
             int bufferLen = HeaderSize + contentLen;
             byte[] cpybytes = new byte[bufferLen];
-            int runningCount = 0;
             // The version byte is always written as ClassVersion, whatever the Version property
             // holds.
             cpybytes[0] = ClassVersion;
@@ -171,7 +168,7 @@ namespace NORSANEX.Interop.WndProc
             cpybytes[4] = (byte)((Id & 0xFF000000) >> 24);
             // The name starts at byte 5, right after the version and id. The buffer is
             // zero-filled, so an unused name tail stays null.
-            runningCount = VersionSize + IdSize;
+            int runningCount = VersionSize + IdSize;
             // expected Name:
             foreach (byte nameByte in Encoding.Unicode.GetBytes(Name ?? "(null)"))
             {
@@ -202,8 +199,7 @@ namespace NORSANEX.Interop.WndProc
                 Marshal.StructureToPtr(copyData, pCopyData, false);
                 // SendMessage blocks until the target window finishes handling the message, so
                 // freeing the buffers afterwards does not race with the receiver.
-                IntPtr rtn = User32.SendMessage(hWnd, User32.WMSG.WM_COPYDATA, IntPtr.Zero, pCopyData);
-                return rtn;
+                return User32.SendMessage(hWnd, User32.WMSG.WM_COPYDATA, IntPtr.Zero, pCopyData);
             }
             finally
             {
