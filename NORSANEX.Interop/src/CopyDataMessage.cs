@@ -60,33 +60,33 @@ namespace NORSANEX.Interop
                 return null;
             }
 
-            CopyDataMessage replyParams = new CopyDataMessage();
+            CopyDataMessage message = new CopyDataMessage();
             User32.COPYDATASTRUCT cds = (User32.COPYDATASTRUCT)ret;
 
-            Int32 dSize = cds.cbData;
-            Int32 cSize = dSize - CopyDataMessage.HeaderSize;
+            Int32 dataSize = cds.cbData;
+            Int32 contentSize = dataSize - CopyDataMessage.HeaderSize;
 
             // Empty or Invalid Message
-            if (dSize < CopyDataMessage.MessageMinSize)
+            if (dataSize < CopyDataMessage.MessageMinSize)
             {
-                return replyParams;
+                return message;
             }
             
-            byte[] data = new byte[dSize];
-            Marshal.Copy(cds.lpData, data, 0, dSize);
+            byte[] data = new byte[dataSize];
+            Marshal.Copy(cds.lpData, data, 0, dataSize);
 
             // BYTE 0x0 -- Version 
-            replyParams.Version = data[0];
+            message.Version = data[0];
 
             // BYTES 0x1-0x4 -- Id
-            replyParams.Id = ((uint)(data[4]) << 24) + ((uint)(data[3]) << 16) + ((uint)(data[2]) << 8) + (uint)data[1];
+            message.Id = ((uint)(data[4]) << 24) + ((uint)(data[3]) << 16) + ((uint)(data[2]) << 8) + (uint)data[1];
 
             // BYTES 0x5 to HEADER_SIZE -- Name
-            replyParams.Name = Encoding.Unicode.GetString(data, 5, CopyDataMessage.NameSize).Replace("\0", "");
+            message.Name = Encoding.Unicode.GetString(data, VersionSize + IdSize, CopyDataMessage.NameSize).Replace("\0", "");
 
             // BYTES HEADER_SIZE to End -- Content
-            replyParams.Content = Encoding.Unicode.GetString(data, CopyDataMessage.HeaderSize, cSize).Replace("\0", "");
-            return replyParams;
+            message.Content = Encoding.Unicode.GetString(data, CopyDataMessage.HeaderSize, contentSize).Replace("\0", "");
+            return message;
         }
 
         public static IntPtr SendMessage(IntPtr hWnd, DataMessageID messageId, string content)
@@ -127,7 +127,6 @@ namespace NORSANEX.Interop
 
             IntPtr ipData = Marshal.AllocHGlobal(size);
             IntPtr ipCds = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(User32.COPYDATASTRUCT)));
-            IntPtr r = IntPtr.Zero;
 
             Marshal.Copy(data, 0, ipData, size);
 
@@ -141,15 +140,13 @@ namespace NORSANEX.Interop
             try
             {
                 Marshal.StructureToPtr(cds, ipCds, false);
-                r = User32.SendMessage(hWnd, User32.WMSG.WM_COPYDATA, IntPtr.Zero, ipCds);
+                return User32.SendMessage(hWnd, User32.WMSG.WM_COPYDATA, IntPtr.Zero, ipCds);
             }
             finally
             {
                 Marshal.FreeHGlobal(ipData);
                 Marshal.FreeHGlobal(ipCds);
             }
-            
-            return r;
         }
     }
 }
