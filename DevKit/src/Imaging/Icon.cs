@@ -33,7 +33,7 @@ namespace DevKit.Imaging
 		{
 			try {
 				var info = new Interop.Shell32.SHFILEINFO ();
-				var flag = false;
+				var fromImageList = false;
 				var flags = 304u;
 				switch (size) {
 				case Size.Small:
@@ -46,17 +46,17 @@ namespace DevKit.Imaging
 					flags |= 4u;
 					break;
 				// ExtraLarge and Jumbo come from the shell image list rather than the hIcon, so
-				// flag marks that path.
+				// fromImageList marks that path.
 				default:
 					flags |= 16384u;
-					flag = true;
+					fromImageList = true;
 					break;
 				}
 			
 				Interop.Shell32.SHGetFileInfo (path, 128u, ref info, (uint) Marshal.SizeOf (info), flags);
 
 				IntPtr handle;
-				if (flag) {
+				if (fromImageList) {
 					var iid = new Guid("46EB5926-582E-4017-9FDF-E8998DAA0950");
 					// Jumbo asks for image list 4, every other size reaching here for list 2.
 					Interop.Shell32.SHGetImageList (size == Size.Jumbo ? 4 : 2, ref iid, out var iml);
