@@ -32,7 +32,7 @@ namespace DevKit
 
             try
             {
-                var result = (BitmapSource)System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                var result = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
                 // The GDI handle from GetHbitmap is not released by WPF, so it is deleted on both
                 // the success and failure paths.
                 DeleteObject(hBitmap);

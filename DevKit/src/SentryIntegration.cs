@@ -539,7 +539,7 @@ namespace DevKit
                 }
             }
 
-            if (e.InnerException as FileNotFoundException is FileNotFoundException)
+            if (e.InnerException is FileNotFoundException)
             {
                 if (e.InnerException?.StackTrace?.Contains("CulturePreservingExecutionContext.CallbackWrapper") ?? false)
                 {
