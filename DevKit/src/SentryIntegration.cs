@@ -384,8 +384,7 @@ namespace DevKit
                         }
 
                         BinaryFormatter binaryFormatter = new BinaryFormatter();
-                        var maybeException = binaryFormatter.Deserialize(fileStream);
-                        var exception = maybeException as Exception;
+                        var exception = binaryFormatter.Deserialize(fileStream) as Exception;
                         if (exception != null)
                         {
                             fileStream.Dispose();
