@@ -60,7 +60,7 @@ namespace DevKit
             {
                 DevKit.Properties.Settings.Default.Save();
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
@@ -79,7 +79,7 @@ namespace DevKit
             {
                 TrackingModeValue = DevKit.Properties.Settings.Default.DevKitAllowTracking ? TrackingOptions.Allowed : TrackingOptions.Disallowed;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 TrackingMode = TrackingOptions.Disallowed;
             }
@@ -91,7 +91,7 @@ namespace DevKit
             {
                 tempPath = System.IO.Path.GetTempPath();
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
@@ -100,7 +100,7 @@ namespace DevKit
             {
                 assemblyName = Assembly.GetEntryAssembly()?.Name();
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
@@ -109,7 +109,7 @@ namespace DevKit
             {
                 assemblyVersion = Assembly.GetEntryAssembly()?.VersionString();
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
@@ -181,7 +181,7 @@ namespace DevKit
                 {
                     DevKit.Properties.Settings.Default.Save();
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
 
                 }
@@ -226,7 +226,7 @@ namespace DevKit
                 }
                 Breadcrumbs.Enqueue(new BreadcrumbInfo(@event, properties));
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
         }
@@ -367,7 +367,7 @@ namespace DevKit
                         }
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                 }
 
@@ -418,7 +418,7 @@ namespace DevKit
                         }
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                 }
             });
@@ -611,7 +611,7 @@ namespace DevKit
                                 }
                             }
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
 
                         }
@@ -630,7 +630,7 @@ namespace DevKit
                                 }
                             }
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
 
                         }
@@ -642,7 +642,7 @@ namespace DevKit
                         window.ShowDialog();
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
 
                 }
