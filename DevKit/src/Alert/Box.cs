@@ -1,5 +1,4 @@
 using BetterDP;
-using DevKit;
 using Sentry;
 using System;
 using System.Collections.Generic;
