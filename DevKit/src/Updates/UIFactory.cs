@@ -18,7 +18,7 @@ namespace DevKit.Updates
         public ImageSource Icon { get; set; }
         public string ApplicationNameOverride { get; set; }
 
-        private IUIFactory DefautltFactory { get; set; }
+        private IUIFactory DefaultFactory { get; set; }
 
         public delegate void BeforeAlertCallback();
         public delegate void AfterAlertCallback();
@@ -30,20 +30,20 @@ namespace DevKit.Updates
         {
             // The stock factory keeps the icon from construction, so setting Icon later only
             // affects the custom windows.
-            DefautltFactory = new NetSparkleUpdater.UI.WPF.UIFactory(icon);
+            DefaultFactory = new NetSparkleUpdater.UI.WPF.UIFactory(icon);
             this.Icon = icon;
             this.ApplicationNameOverride = applicationNameOverride;
         }
 
-        bool IUIFactory.HideReleaseNotes { get => DefautltFactory.HideReleaseNotes; set => DefautltFactory.HideReleaseNotes = value; }
-        bool IUIFactory.HideSkipButton { get => DefautltFactory.HideSkipButton; set => DefautltFactory.HideSkipButton = value; }
-        bool IUIFactory.HideRemindMeLaterButton { get => DefautltFactory.HideRemindMeLaterButton; set => DefautltFactory.HideRemindMeLaterButton = value; }
-        string IUIFactory.ReleaseNotesHTMLTemplate { get => DefautltFactory.ReleaseNotesHTMLTemplate; set => DefautltFactory.ReleaseNotesHTMLTemplate = value; }
-        string IUIFactory.AdditionalReleaseNotesHeaderHTML { get => DefautltFactory.AdditionalReleaseNotesHeaderHTML; set => DefautltFactory.AdditionalReleaseNotesHeaderHTML = value; }
+        bool IUIFactory.HideReleaseNotes { get => DefaultFactory.HideReleaseNotes; set => DefaultFactory.HideReleaseNotes = value; }
+        bool IUIFactory.HideSkipButton { get => DefaultFactory.HideSkipButton; set => DefaultFactory.HideSkipButton = value; }
+        bool IUIFactory.HideRemindMeLaterButton { get => DefaultFactory.HideRemindMeLaterButton; set => DefaultFactory.HideRemindMeLaterButton = value; }
+        string IUIFactory.ReleaseNotesHTMLTemplate { get => DefaultFactory.ReleaseNotesHTMLTemplate; set => DefaultFactory.ReleaseNotesHTMLTemplate = value; }
+        string IUIFactory.AdditionalReleaseNotesHeaderHTML { get => DefaultFactory.AdditionalReleaseNotesHeaderHTML; set => DefaultFactory.AdditionalReleaseNotesHeaderHTML = value; }
 
         bool IUIFactory.CanShowToastMessages(SparkleUpdater sparkle)
         {
-            return DefautltFactory.CanShowToastMessages(sparkle);
+            return DefaultFactory.CanShowToastMessages(sparkle);
         }
 
         IDownloadProgress IUIFactory.CreateProgressWindow(SparkleUpdater sparkle, AppCastItem item)
@@ -60,7 +60,7 @@ namespace DevKit.Updates
 
         void IUIFactory.Init(SparkleUpdater sparkle)
         {
-            DefautltFactory.Init(sparkle);
+            DefaultFactory.Init(sparkle);
         }
 
         void IUIFactory.ShowCannotDownloadAppcast(SparkleUpdater sparkle, string appcastUrl)
@@ -68,51 +68,51 @@ namespace DevKit.Updates
             // AfterAlert only fires if the stock alert returns without throwing, so handlers
             // should not rely on the two always being paired.
             BeforeAlert?.Invoke();
-            DefautltFactory.ShowCannotDownloadAppcast(sparkle, appcastUrl);
+            DefaultFactory.ShowCannotDownloadAppcast(sparkle, appcastUrl);
             AfterAlert?.Invoke();
         }
 
         ICheckingForUpdates IUIFactory.ShowCheckingForUpdates(SparkleUpdater sparkle)
         {
-            return DefautltFactory.ShowCheckingForUpdates(sparkle);
+            return DefaultFactory.ShowCheckingForUpdates(sparkle);
         }
 
         void IUIFactory.ShowDownloadErrorMessage(SparkleUpdater sparkle, string message, string appcastUrl)
         {
             BeforeAlert?.Invoke();
-            DefautltFactory.ShowDownloadErrorMessage(sparkle, message, appcastUrl);
+            DefaultFactory.ShowDownloadErrorMessage(sparkle, message, appcastUrl);
             AfterAlert?.Invoke();
         }
 
         void IUIFactory.ShowToast(SparkleUpdater sparkle, List<AppCastItem> updates, Action<List<AppCastItem>> clickHandler)
         {
-            DefautltFactory.ShowToast(sparkle, updates, clickHandler);
+            DefaultFactory.ShowToast(sparkle, updates, clickHandler);
         }
 
         void IUIFactory.ShowUnknownInstallerFormatMessage(SparkleUpdater sparkle, string downloadFileName)
         {
             BeforeAlert?.Invoke();
-            DefautltFactory.ShowUnknownInstallerFormatMessage(sparkle, downloadFileName);
+            DefaultFactory.ShowUnknownInstallerFormatMessage(sparkle, downloadFileName);
             AfterAlert?.Invoke();
         }
 
         void IUIFactory.ShowVersionIsSkippedByUserRequest(SparkleUpdater sparkle)
         {
             BeforeAlert?.Invoke();
-            DefautltFactory.ShowVersionIsSkippedByUserRequest(sparkle);
+            DefaultFactory.ShowVersionIsSkippedByUserRequest(sparkle);
             AfterAlert?.Invoke();
         }
 
         void IUIFactory.ShowVersionIsUpToDate(SparkleUpdater sparkle)
         {
             BeforeAlert?.Invoke();
-            DefautltFactory.ShowVersionIsUpToDate(sparkle);
+            DefaultFactory.ShowVersionIsUpToDate(sparkle);
             AfterAlert?.Invoke();
         }
 
         void IUIFactory.Shutdown(SparkleUpdater sparkle)
         {
-            DefautltFactory.Shutdown(sparkle);
+            DefaultFactory.Shutdown(sparkle);
         }
     }
 }
