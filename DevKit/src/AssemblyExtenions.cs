@@ -104,16 +104,16 @@ namespace DevKit
                             var resourceManager = new ResourceManager(ns + ".Properties.Resources", assembly);
                             // The bare key is tried before the key with extension within each
                             // namespace.
-                            var x = resourceManager.GetObject(key);
-                            if (x != null)
+                            var byKey = resourceManager.GetObject(key);
+                            if (byKey != null)
                             {
-                                return x;
+                                return byKey;
                             }
 
-                            var y = resourceManager.GetObject(extName);
-                            if (y != null)
+                            var byExtName = resourceManager.GetObject(extName);
+                            if (byExtName != null)
                             {
-                                return y;
+                                return byExtName;
                             }
                         }
                         catch

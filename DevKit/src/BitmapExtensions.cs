@@ -11,7 +11,7 @@ namespace DevKit
     {
         [DllImport("gdi32.dll", EntryPoint = "DeleteObject", SetLastError = true)]
         [return: MarshalAs(UnmanagedType.Bool)]
-        static extern bool DeleteObject(IntPtr o);
+        static extern bool DeleteObject(IntPtr hObject);
 
         /// <summary>
         /// Converts a GDI+ bitmap to a WPF image source, or null if the bitmap is null or

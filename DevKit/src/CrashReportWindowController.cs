@@ -107,7 +107,7 @@ namespace DevKit
             {
                 Interval = TimeSpan.FromMilliseconds(500)
             };
-            timer.Tick += (o, cw) =>
+            timer.Tick += (o, args) =>
             {
                 timer.Stop();
                 Close();
