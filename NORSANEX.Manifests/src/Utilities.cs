@@ -24,7 +24,7 @@ namespace NORSANEX.Manifests
 				// Files whose root is not a dictionary are skipped quietly, while parse errors
 				// propagate.
 				if (PropertyListParser.Parse(uri.LocalPath) is NSDictionary manifest) {
-					dictionaries.Add((Dictionary<string, object>)manifest.ToDictionary());
+					dictionaries.Add(manifest.ToDictionary());
 				}
 			}
 			return dictionaries;

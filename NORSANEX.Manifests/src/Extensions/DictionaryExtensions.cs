@@ -46,9 +46,8 @@ namespace NORSANEX.Manifests.Extensions
 			// null.
 			if(value != null)
 			{
-				var id = value as Object;
 				// The indexer adds the key or replaces its value, so a repeated key never throws.
-				baseDictionary[keyName] = id;
+				baseDictionary[keyName] = value;
 			}
 		}
 	}

@@ -107,12 +107,12 @@ namespace NORSANEX.Manifests.ManifestBundle
 			// Merge support data from the strings file with SkipNewSubkeys, so it can only refine
 			// subkeys the manifest already has.
 			if (EnglishStringsFile.Value?.GetPFMSupport() is NSDictionary dictionary) {
-				mergedManifest = NSObject.Wrap(ManifestMerger.MergeManifests(new List<Dictionary<string, object>> { (Dictionary<string, object>)mergedManifest.ToDictionary(), (Dictionary<string, object>)dictionary.ToDictionary() }, ManifestMerger.MergeOptions.SkipNewSubkeys));
+				mergedManifest = NSObject.Wrap(ManifestMerger.MergeManifests(new List<Dictionary<string, object>> { mergedManifest.ToDictionary(), dictionary.ToDictionary() }, ManifestMerger.MergeOptions.SkipNewSubkeys));
 			}
 			if (pfmTemplate != null) {
 				// The template goes first in the merge list and the manifest second, which gives
 				// the order the merge is applied in.
-				mergedManifest = NSObject.Wrap(ManifestMerger.MergeManifests(new List<Dictionary<string, object>> { (Dictionary<string, object>)pfmTemplate.ToDictionary(), (Dictionary<string, object>)mergedManifest.ToDictionary() }, ManifestMerger.MergeOptions.None));
+				mergedManifest = NSObject.Wrap(ManifestMerger.MergeManifests(new List<Dictionary<string, object>> { pfmTemplate.ToDictionary(), mergedManifest.ToDictionary() }, ManifestMerger.MergeOptions.None));
 			}
 			return mergedManifest;
 		}
