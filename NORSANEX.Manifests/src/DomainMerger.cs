@@ -78,13 +78,13 @@ namespace NORSANEX.Manifests
             bool first = true;  // The first one is the target, the rest are sources
             foreach (var currentManifest in manifestsToMerge)
             {
-                var options2 = options;
+                var manifestOptions = options;
                 if (first)
                 {
                     // Clearing the flag for the first manifest lets its subkeys populate the empty
                     // target; otherwise SkipNewSubkeys would leave the result with no subkeys at
                     // all.
-                    options2 &= ~MergeOptions.SkipNewSubkeys;  // The target always keeps all of its own subkeys
+                    manifestOptions &= ~MergeOptions.SkipNewSubkeys;  // The target always keeps all of its own subkeys
                 }
 
                 HashSet<string> sourcePlatforms;
@@ -128,7 +128,7 @@ namespace NORSANEX.Manifests
 
                         // Passing false means unnamed top-level subkeys are never matched by index
                         // and are skipped.
-                        MergeSourceSubkeysListToTarget(targetSubkeys, sourceSubkeys, sourcePlatforms, false, options2); // we are in a manifest, which is a dictionary with matching field names, not an array
+                        MergeSourceSubkeysListToTarget(targetSubkeys, sourceSubkeys, sourcePlatforms, false, manifestOptions); // we are in a manifest, which is a dictionary with matching field names, not an array
                     }
                     else if (kvp.Key != "pfm_platforms") // Ignore platforms, because we merged the root ones above
                     {
@@ -136,7 +136,7 @@ namespace NORSANEX.Manifests
                         {
                             if (kvp.Value is DateTime sourceDateTime)
                             {
-                                if (targetManifest.TryGetValue("pfm_last_modified", out object tm) && tm is DateTime targetDateTime)
+                                if (targetManifest.TryGetValue("pfm_last_modified", out object targetValue) && targetValue is DateTime targetDateTime)
                                 {
                                     // The later of the two dates wins regardless of manifest
                                     // order; Math.Max on ticks drops the DateTimeKind, so the
@@ -374,9 +374,9 @@ namespace NORSANEX.Manifests
 
             // Merge platforms
             HashSet<string> targetPlatforms;
-            if (targetSubkey.TryGetValue("pfm_platforms", out var platformsObj2))
+            if (targetSubkey.TryGetValue("pfm_platforms", out var targetPlatformsObj))
             {
-                if (platformsObj2 is List<object> platformsList)
+                if (targetPlatformsObj is List<object> platformsList)
                 {
                     targetPlatforms = new HashSet<string>(platformsList.OfType<string>());
                 }
@@ -444,9 +444,9 @@ namespace NORSANEX.Manifests
             }
 
             // Intersect platforms if we have positive platform to override the parent (this should be resolved at this point since the parent is set before the recursive call to handle the subkeys level)
-            if (subkey.TryGetValue("pfm_platforms", out var platformsObj2))
+            if (subkey.TryGetValue("pfm_platforms", out var platformsObj))
             {
-                if (platformsObj2 is List<object> platforms)
+                if (platformsObj is List<object> platforms)
                 {
                     // Add local platform scope to the parent platforms (intersect with parent)
                     computedPlatforms = new HashSet<string>(parentPlatforms);
@@ -460,12 +460,12 @@ namespace NORSANEX.Manifests
                 computedPlatforms = parentPlatforms;
             }
 
-            var platformsList2 = computedPlatforms.OfType<object>().ToList();
+            var computedPlatformsList = computedPlatforms.OfType<object>().ToList();
             // An empty result writes nothing, so an existing pfm_platforms list that intersected
             // to empty keeps its old value.
-            if (platformsList2.Count > 0)
+            if (computedPlatformsList.Count > 0)
             {
-                subkey["pfm_platforms"] = platformsList2;
+                subkey["pfm_platforms"] = computedPlatformsList;
             }
 
             return computedPlatforms;

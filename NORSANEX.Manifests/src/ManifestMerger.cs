@@ -98,18 +98,18 @@ namespace NORSANEX.Manifests
 
             // The two enums share bit values, but they are mapped flag by flag so that
             // MergingSupport never leaks into DomainMerger.
-            var options2 = DomainMerger.MergeOptions.None;
+            var domainMergerOptions = DomainMerger.MergeOptions.None;
             if (options.HasFlag(MergeOptions.SkipNewSubkeys))
             {
-                options2 |= DomainMerger.MergeOptions.SkipNewSubkeys;
+                domainMergerOptions |= DomainMerger.MergeOptions.SkipNewSubkeys;
             }
 
             if (options.HasFlag(MergeOptions.MergingReferenceDescriptions))
             {
-                options2 |= DomainMerger.MergeOptions.MergingReferenceDescriptions;
+                domainMergerOptions |= DomainMerger.MergeOptions.MergingReferenceDescriptions;
             }
 
-            return DomainMerger.MergeManifests(manifestsToMerge, options2);
+            return DomainMerger.MergeManifests(manifestsToMerge, domainMergerOptions);
         }
     }
 }
