@@ -178,10 +178,9 @@ namespace NORSANEX.Manifests
             // Add back aggregated platforms (only if any were found)
             if (targetPlatforms != null)
             {
-                var targetPlatformsBeforeWeSetIt = targetPlatforms;
                 // The set is turned back into a List<object> so the result uses the same list type
                 // that the readers above test for; HashSet order is not guaranteed.
-                targetManifest["pfm_platforms"] = targetPlatformsBeforeWeSetIt.OfType<object>().ToList();
+                targetManifest["pfm_platforms"] = targetPlatforms.OfType<object>().ToList();
             }
 
             return targetManifest;
