@@ -199,33 +199,33 @@ namespace NORSANEX.Manifests {
                 }
             }
 
-            Conditional.Kinds final_Kind;
-            Conditional.RequireStatuses? final_RequireStatus = null;
-            bool? final_ExclusionDisables = null;
+            Conditional.Kinds kind;
+            Conditional.RequireStatuses? requireStatus = null;
+            bool? exclusionDisables = null;
 
             // The kind comes from the caller's flag, not from the dictionary, so exclusion and
             // requirement data must be read from their own separate lists.
             if (exclusion) {
-                final_Kind = Conditional.Kinds.Exclusion;
+                kind = Conditional.Kinds.Exclusion;
 
                 // Only exclusion files can have the "exlcusion disables" key.
-                final_ExclusionDisables = conditionDictionary.Get("pfm_cydatra_exclusion_disables") as bool?;
+                exclusionDisables = conditionDictionary.Get("pfm_cydatra_exclusion_disables") as bool?;
             } else {
-                final_Kind = Conditional.Kinds.Requirement;
+                kind = Conditional.Kinds.Requirement;
 
                 // The comparison is case-insensitive, so "Push" and "PUSH" both give Push; any
                 // other value, or a missing key, gives Always.
                 if (conditionDictionary.Get("pfm_require") is string requireStatusString && requireStatusString.ToLower() == "push") {
-                    final_RequireStatus = Conditional.RequireStatuses.Push;
+                    requireStatus = Conditional.RequireStatuses.Push;
                 } else {
                     // "Always" is the default.
-                    final_RequireStatus = Conditional.RequireStatuses.Always;
+                    requireStatus = Conditional.RequireStatuses.Always;
                 }
             }
 
-            return new Conditional(final_Kind,
-                final_RequireStatus,
-                final_ExclusionDisables,
+            return new Conditional(kind,
+                requireStatus,
+                exclusionDisables,
                 targetConditionsStorage.ToImmutable(),
                 unparseableTargetConditionsStorage?.ToImmutable());
         }
