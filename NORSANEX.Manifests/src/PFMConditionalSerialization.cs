@@ -5,8 +5,8 @@ using NORSANEX.Manifests.Extensions;
 using NORSANEX.Manifests.Serialization;
 
 namespace NORSANEX.Manifests {
-    using PFMSerialization = Serialization.Vocabularies.PFM;
-    using PCPFMSerialization = Serialization.Vocabularies.ProfileCreatorPFM;
+    using PFMVocabulary = Serialization.Vocabularies.PFM;
+    using ProfileCreatorPFMVocabulary = Serialization.Vocabularies.ProfileCreatorPFM;
 
     internal partial class PFMConditionalSerialization {
         /// <summary>
@@ -102,9 +102,9 @@ namespace NORSANEX.Manifests {
                         // A dictionary is dropped if any one of its keys is unsupported: standard
                         // PFM keys always pass, ProfileCreator keys need that extension, and any
                         // other key needs the Unknown extension.
-                        if (PFMSerialization.ConditionalVocabulary.Keys.Contains(unparseableTargetConditionKey)) {
+                        if (PFMVocabulary.ConditionalVocabulary.Keys.Contains(unparseableTargetConditionKey)) {
                             return false;
-                        } else if (PCPFMSerialization.ConditionalVocabulary.Keys.Contains(unparseableTargetConditionKey)) {
+                        } else if (ProfileCreatorPFMVocabulary.ConditionalVocabulary.Keys.Contains(unparseableTargetConditionKey)) {
                             return !extensions.HasFlag(PFMExtensions.ProfileCreator);
                         } else {
                             return !extensions.HasFlag(PFMExtensions.Unknown);
