@@ -23,7 +23,7 @@ namespace NORSANEX.Manifests.ManifestBundle
             NSDictionary plist = null;
             try
             {
-                if (BinaryPropertyListParser.Parse(data) is NSDictionary d) plist = d;
+                if (BinaryPropertyListParser.Parse(data) is NSDictionary dictionary) plist = dictionary;
             }
             catch { }
 
@@ -36,7 +36,7 @@ namespace NORSANEX.Manifests.ManifestBundle
                 bytes.Add(Encoding.UTF8.GetBytes("}")[0]);
                 try
                 {
-                    if(ASCIIPropertyListParser.Parse(bytes.ToArray()) is NSDictionary d) plist = d;
+                    if(ASCIIPropertyListParser.Parse(bytes.ToArray()) is NSDictionary dictionary) plist = dictionary;
                 }
                 catch { }
             }
@@ -50,8 +50,8 @@ namespace NORSANEX.Manifests.ManifestBundle
             this.stringsDictionary = new Dictionary<string, string>();
             foreach(var kvp in plist)
             {
-                if(kvp.Value is NSString s)
-                    this.stringsDictionary[kvp.Key] = s.ToString();
+                if(kvp.Value is NSString stringValue)
+                    this.stringsDictionary[kvp.Key] = stringValue.ToString();
             }
 
             this.intermediaryDictionary = new(() => GetIntermediaryDictionary());
@@ -71,18 +71,18 @@ namespace NORSANEX.Manifests.ManifestBundle
                 if (match is null || match.Groups.Count is not 3) continue;
                 string pfmName = match.Groups[1].Value;
                 string keyName = match.Groups[2].Value;
-                Dictionary<string, string> d;
-                if (dictionary.TryGetValue(pfmName, out var d2))
+                Dictionary<string, string> fields;
+                if (dictionary.TryGetValue(pfmName, out var existingFields))
                 {
-                    d = d2;
+                    fields = existingFields;
                 }
                 else
                 {
-                    d = new Dictionary<string, string>();
-                    dictionary[pfmName] = d;
+                    fields = new Dictionary<string, string>();
+                    dictionary[pfmName] = fields;
                 }
                 // A repeated name and field overwrites the earlier value.
-                d[keyName] = kvp.Value;
+                fields[keyName] = kvp.Value;
             }
 
             return dictionary;
@@ -122,13 +122,13 @@ namespace NORSANEX.Manifests.ManifestBundle
 
             foreach(var kvp in this.intermediaryDictionary.Value)
             {
-                var d = new NSDictionary();
-                d["pfm_name"] = new NSString(kvp.Key);
-                foreach (var kvp2 in kvp.Value)
+                var subkey = new NSDictionary();
+                subkey["pfm_name"] = new NSString(kvp.Key);
+                foreach (var field in kvp.Value)
                 {
-                    d[kvp2.Key] = new NSString(kvp2.Value);
+                    subkey[field.Key] = new NSString(field.Value);
                 }
-                sub.Add(d);
+                sub.Add(subkey);
             }
 
             return ret;
