@@ -74,7 +74,7 @@ public class GenericSupport
                 foreach (var subkey in subkeys.Where(subkey => subkey.ContainsKey("pfm_name") && GlobalConstants.TopLevelKeys.Contains(subkey["pfm_name"])))
                 {
                     var explicitlyVisible = false;
-                    if (subkey.TryGetValue("pfm_cydatra_user_visible", out var v) && v is bool visibilityValue)
+                    if (subkey.TryGetValue("pfm_cydatra_user_visible", out var visibleObj) && visibleObj is bool visibilityValue)
                         explicitlyVisible = visibilityValue;
 
                     // Only an explicit true keeps a Payload key visible; a missing or non-boolean

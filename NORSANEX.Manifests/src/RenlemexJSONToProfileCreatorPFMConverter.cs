@@ -146,8 +146,8 @@ namespace NORSANEX.Manifests
             PlistType propertyType;
             // Precedence: an explicit type wins, then the first non-null anyOf branch, then the
             // presence of nested properties.
-            if (property.Type is string XMLType &&
-                MapRenlemexTypeToPlist(XMLType) is PlistType plistType)
+            if (property.Type is string typeName &&
+                MapRenlemexTypeToPlist(typeName) is PlistType plistType)
             {
                 propertyType = plistType;
             }

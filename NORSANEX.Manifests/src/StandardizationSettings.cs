@@ -46,8 +46,8 @@ namespace NORSANEX.Manifests
 			var iconSearchDirectoriesStrings = (propertyList.Get(nameof(IconSearchDirectories)) as List<object>)?.OfType<string>();
 			// Paths that do not parse as a Uri are skipped instead of failing the load.
 			var iconSearchDirectories = iconSearchDirectoriesStrings?.Select(path => Uri.TryCreate(path, UriKind.RelativeOrAbsolute, out Uri? uri) ? uri : null)?.OfType<Uri>()?.ToList();
-			var supportSearchDirectoryStrings = propertyList.Get(nameof(SupportSearchDirectory)) as string;
-			Uri? supportSearchDirectory = supportSearchDirectoryStrings is not null && Uri.TryCreate(supportSearchDirectoryStrings, UriKind.RelativeOrAbsolute, out Uri? uri1) ? uri1 : null;
+			var supportSearchDirectoryString = propertyList.Get(nameof(SupportSearchDirectory)) as string;
+			Uri? supportSearchDirectory = supportSearchDirectoryString is not null && Uri.TryCreate(supportSearchDirectoryString, UriKind.RelativeOrAbsolute, out Uri? parsedUri) ? parsedUri : null;
 			var sortOrders = propertyList.Get(nameof(SortOrder)) as List<object>;
 			var sortOrder = sortOrders?.OfType<string>()?.ToList();
 			
