@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 
-using NORSANEX;
-
 using NORSANEX.Manifests.Serialization;
 
 namespace NORSANEX.Manifests

@@ -1,5 +1,3 @@
-using NORSANEX.Manifests.Serialization.AppleYAML;
-
 namespace NORSANEX.Manifests.Builders
 {
 	/// <summary>

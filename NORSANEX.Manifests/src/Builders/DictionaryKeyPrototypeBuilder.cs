@@ -1,4 +1,3 @@
-using NORSANEX.Manifests.Serialization.AppleYAML;
 using System.Collections.Generic;
 
 namespace NORSANEX.Manifests.Builders
