@@ -27,8 +27,8 @@ namespace NORSANEX.Manifests
 			}
 			set
 			{
-				// SetField is the base class's setter; the shown code does not show whether it
-				// raises a change notification.
+				// SetField is the base class's setter; it raises PropertyChanged when the value
+				// changes.
 				SetField(ref validationStatus, value);
 			}
 		}
