@@ -87,9 +87,8 @@ namespace NORSANEX.Manifests.Serialization
 		/// </exception>
 		public static NSDictionary SerializeToXMLPlistDictionary(Manifest manifest, PFMExtensions extensions = PFMExtensions.Unknown | PFMExtensions.cydaTra | PFMExtensions.PFMX | PFMExtensions.ProfileCreator)
 		{
-			// Wrap of a string-keyed dictionary yields an NSDictionary, which is why the cast
-			// holds.
-			return (NSDictionary)NSObject.Wrap(
+			// Wrap of a string-keyed dictionary yields an NSDictionary.
+			return NSObject.Wrap(
 				PlistCompatibleDictionary(PFMSerializer.SerializeToDictionary(manifest, extensions))
 			);
 		}
@@ -271,9 +270,9 @@ namespace NORSANEX.Manifests.Serialization
 
 		internal static string? StringRepresentationForRangeListItem(object rangeListItem, KeySchema.DataTypes valueType) => valueType switch {
 			KeySchema.DataTypes.String => rangeListItem as string,
-			KeySchema.DataTypes.Integer => ((rangeListItem as long?)?.ToString() ?? (rangeListItem as int?)?.ToString()) as string,
-			KeySchema.DataTypes.Real => ((rangeListItem as double?)?.ToString(System.Globalization.CultureInfo.InvariantCulture) ?? (rangeListItem as float?)?.ToString(System.Globalization.CultureInfo.InvariantCulture)) as string,
-			KeySchema.DataTypes.Boolean => rangeListItem is bool boolVal ? (boolVal ? "true" : "false") as string : null,
+			KeySchema.DataTypes.Integer => (rangeListItem as long?)?.ToString() ?? (rangeListItem as int?)?.ToString(),
+			KeySchema.DataTypes.Real => (rangeListItem as double?)?.ToString(System.Globalization.CultureInfo.InvariantCulture) ?? (rangeListItem as float?)?.ToString(System.Globalization.CultureInfo.InvariantCulture),
+			KeySchema.DataTypes.Boolean => rangeListItem is bool boolVal ? (boolVal ? "true" : "false") : null,
 			_ => null
 		};
 
@@ -431,7 +430,7 @@ namespace NORSANEX.Manifests.Serialization
 			float val => val,
 			bool val => val,
 
-			string val => val as string,
+			string val => val,
 			Uri val => val.AbsoluteUri,
 
 			// Data is serialized as a base64 string.
