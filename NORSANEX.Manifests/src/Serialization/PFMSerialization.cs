@@ -436,7 +436,7 @@ namespace NORSANEX.Manifests.Serialization
 			// Data is serialized as a base64 string.
 			ICollection<byte> val => Convert.ToBase64String(val as byte[] ?? val.ToArray()),
 			IDictionary val => JSONCompatibleDictionary(val),
-			IEnumerable val => ProcesIEnumerableObject(val),
+			IEnumerable val => JSONCompatibleList(val),
 			_ => throw new PFMSerializationTypeEncounteredNotJSONCompatible(),
 		};
 
@@ -444,7 +444,7 @@ namespace NORSANEX.Manifests.Serialization
 		/// Null results are dropped from the list, so the output array can be shorter than the
 		/// input sequence. A null sequence yields an empty list.
 		/// </summary>
-		private static List<object?> ProcesIEnumerableObject(IEnumerable sequence)
+		private static List<object?> JSONCompatibleList(IEnumerable sequence)
 		{
 			List<object?> listBuilder = new List<object?>();
 			if (sequence != null) {
