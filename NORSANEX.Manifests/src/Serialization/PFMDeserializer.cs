@@ -60,7 +60,7 @@ internal class PFMDeserializer
 		List<string>? foundPFMTargets = null;
 		bool? foundPFMRequired = null;
 		string? foundPFMTypeInput = null;
-		NSDictionary? foundIOSPFMUnknownKeys = null;
+		NSDictionary? foundProfileCreatorOSKeys = null;
 		string? foundPFMValueProcessor = null;
 		HashSet<string>? unprocessedManifestKeySet = null;
 		
@@ -679,7 +679,7 @@ internal class PFMDeserializer
 			// The older platform keys are only collected here. They are turned into supported OSes
 			// after the loop, and only when no extension fragment set them.
 			case "pfm_ios_deprecated" or "pfm_ios_max" or "pfm_ios_min":
-				(foundIOSPFMUnknownKeys ??= new NSDictionary())[keyValuePair.Key] = keyValuePair.Value;
+				(foundProfileCreatorOSKeys ??= new NSDictionary())[keyValuePair.Key] = keyValuePair.Value;
 				continue;
 			
 			case "pfm_last_modified":
@@ -694,7 +694,7 @@ internal class PFMDeserializer
 			}
 			
 			case "pfm_macos_deprecated" or "pfm_macos_max" or "pfm_macos_min":
-				(foundIOSPFMUnknownKeys ??= new NSDictionary())[keyValuePair.Key] = keyValuePair.Value;
+				(foundProfileCreatorOSKeys ??= new NSDictionary())[keyValuePair.Key] = keyValuePair.Value;
 				continue;
 			
 			case "pfm_note":
@@ -702,7 +702,7 @@ internal class PFMDeserializer
 				continue;
 			
 			case "pfm_n_platforms" or "pfm_platforms":
-				(foundIOSPFMUnknownKeys ??= new NSDictionary())[keyValuePair.Key] = keyValuePair.Value;
+				(foundProfileCreatorOSKeys ??= new NSDictionary())[keyValuePair.Key] = keyValuePair.Value;
 				continue;
 			
 			case "pfm_range_list_allow_custom_value":
@@ -768,11 +768,11 @@ internal class PFMDeserializer
 			}
 			
 			case "pfm_supervised":
-				(foundIOSPFMUnknownKeys ??= new NSDictionary())[keyValuePair.Key] = keyValuePair.Value;
+				(foundProfileCreatorOSKeys ??= new NSDictionary())[keyValuePair.Key] = keyValuePair.Value;
 				continue;
 			
 			case "pfm_tvos_deprecated" or "pfm_tvos_max" or "pfm_tvos_min":
-				(foundIOSPFMUnknownKeys ??= new NSDictionary())[keyValuePair.Key] = keyValuePair.Value;
+				(foundProfileCreatorOSKeys ??= new NSDictionary())[keyValuePair.Key] = keyValuePair.Value;
 				continue;
 			
 			case "pfm_type_input":
@@ -790,7 +790,7 @@ internal class PFMDeserializer
 			{
 				if (target is Manifest)
 				{
-					(foundIOSPFMUnknownKeys ??= new NSDictionary())[keyValuePair.Key] = keyValuePair.Value;
+					(foundProfileCreatorOSKeys ??= new NSDictionary())[keyValuePair.Key] = keyValuePair.Value;
 					continue;
 				}
 
@@ -798,7 +798,7 @@ internal class PFMDeserializer
 			}
 			
 			case "pfm_user_approved":
-				(foundIOSPFMUnknownKeys ??= new NSDictionary())[keyValuePair.Key] = keyValuePair.Value;
+				(foundProfileCreatorOSKeys ??= new NSDictionary())[keyValuePair.Key] = keyValuePair.Value;
 				continue;
 			
 			case "pfm_value_placeholder":
@@ -835,9 +835,9 @@ internal class PFMDeserializer
 		// Supported OSes come from the extension fragment first, then from the collected older
 		// platform keys, then from the parent. A child with none of these takes on the parent's
 		// value.
-		if (target.SupportedOSes == null && foundIOSPFMUnknownKeys != null)
+		if (target.SupportedOSes == null && foundProfileCreatorOSKeys != null)
 		{
-			var possiblePFMSupportedOSes = PFMSupportedOSesSerialization.DeserializeFromProfileCreator(foundIOSPFMUnknownKeys.ToDictionary(), targetParent?.SupportedOSes);
+			var possiblePFMSupportedOSes = PFMSupportedOSesSerialization.DeserializeFromProfileCreator(foundProfileCreatorOSKeys.ToDictionary(), targetParent?.SupportedOSes);
 			if (possiblePFMSupportedOSes != null)
 			{
 				target.SupportedOSes = possiblePFMSupportedOSes;
@@ -857,39 +857,39 @@ internal class PFMDeserializer
 			// unprocessed, so they are not lost.
 			if (foundPFMTypeInput is not null && keySchema.ControlType is null && keySchema.TypeAdapter is null) {
 				if (keySchema.DataType is { } dataType) {
-					var shouldStoreInProcessedKeys = true;
-					var shouldStoreValueProcessorInProcessedKeys = foundPFMValueProcessor != null;
+					var shouldStoreTypeInputInUnprocessedKeys = true;
+					var shouldStoreValueProcessorInUnprocessedKeys = foundPFMValueProcessor != null;
 					
 					// "boolean" input on an integer key is taken over only when no value processor
 					// is present. With a processor, both raw keys are kept.
 					if (foundPFMTypeInput == "boolean" && dataType == KeySchema.DataTypes.Integer && foundPFMValueProcessor == null) {
 						keySchema.ControlType = foundPFMTypeInput;
-						shouldStoreInProcessedKeys = false;
+						shouldStoreTypeInputInUnprocessedKeys = false;
 					} else if (foundPFMTypeInput == "string") {
 						if (dataType == KeySchema.DataTypes.Data) {
 							if (foundPFMValueProcessor == null || foundPFMValueProcessor == "base642data") {
 								keySchema.ControlType = foundPFMTypeInput;
-								shouldStoreInProcessedKeys = false;
-								shouldStoreValueProcessorInProcessedKeys = false;
+								shouldStoreTypeInputInUnprocessedKeys = false;
+								shouldStoreValueProcessorInUnprocessedKeys = false;
 							} else if (foundPFMValueProcessor == "hex2data") {
 								keySchema.ControlType = foundPFMTypeInput;
 								keySchema.TypeAdapter = "data-to-hex-string";
-								shouldStoreInProcessedKeys = false;
-								shouldStoreValueProcessorInProcessedKeys = false;
+								shouldStoreTypeInputInUnprocessedKeys = false;
+								shouldStoreValueProcessorInUnprocessedKeys = false;
 							}
 						} else if (dataType == KeySchema.DataTypes.Array && foundPFMValueProcessor == "x5002subjectArray") {
 							keySchema.ControlType = foundPFMTypeInput;
 							keySchema.TypeAdapter = "oid-and-value-arrays-to-x500-name";
-							shouldStoreInProcessedKeys = false;
-							shouldStoreValueProcessorInProcessedKeys = false;
+							shouldStoreTypeInputInUnprocessedKeys = false;
+							shouldStoreValueProcessorInUnprocessedKeys = false;
 						}
 					}
 
-					if (shouldStoreInProcessedKeys) {
+					if (shouldStoreTypeInputInUnprocessedKeys) {
 						(unprocessedManifestKeySet ??= new HashSet<string>()).Add("pfm_type_input");
 					}
 
-					if (shouldStoreValueProcessorInProcessedKeys) {
+					if (shouldStoreValueProcessorInUnprocessedKeys) {
 						(unprocessedManifestKeySet ??= new HashSet<string>()).Add("pfm_value_processor");
 					}
 				} else if (foundPFMValueProcessor != null) {
@@ -993,9 +993,9 @@ internal class PFMDeserializer
 				}
 			}
 			
-			if (groups is ImmutableArray<Group> groups1)
+			if (groups is ImmutableArray<Group> builtGroups)
 			{
-				targetManifest.Groups = groups1;
+				targetManifest.Groups = builtGroups;
 			}
 		}
 
@@ -1313,9 +1313,9 @@ internal class PFMDeserializer
 					string originalControlName;
 					if (segmentKey.TryGetValue("pfm_name", out var pfmNameValue))
 					{
-						if (pfmNameValue is string pfmName1)
+						if (pfmNameValue is string pfmName)
 						{
-							originalControlName = pfmName1;
+							originalControlName = pfmName;
 						}
 						else
 						{
@@ -1333,10 +1333,10 @@ internal class PFMDeserializer
 						{
 							if (unknownKeysObject is List<object> keyList)
 							{
-								var groupKeys1 = keyList.OfType<string>().ToList();
+								var groupKeys = keyList.OfType<string>().ToList();
 								var newGroup = new SegmentGroup() {
 									GroupName = groupName,
-									GroupKeys = groupKeys1,
+									GroupKeys = groupKeys,
 									OriginalControlName = originalControlName
 								};
 
