@@ -974,7 +974,7 @@ internal class PFMDeserializer
 			}
 			else if (foundProfileCreatorSegments != null)
 			{
-				var segmentKeys = new List<Dictionary<string, object>>(foundProfileCreatorSegments.Select(nsDictionary => (Dictionary<string, object>)nsDictionary.ToDictionary()).OfType<Dictionary<string, object>>());
+				var segmentKeys = new List<Dictionary<string, object>>(foundProfileCreatorSegments.Select(nsDictionary => nsDictionary.ToDictionary()).OfType<Dictionary<string, object>>());
 				var segmentedSubkeys = ConvertSegmentedSubkeys(segmentKeys);
 				
 				if (segmentedSubkeys.Item1.Count() > 0)
