@@ -66,12 +66,12 @@ public class PFMSupportedOSSerialization
                 case PFMX.SupportedOSesVocabulary.Introduced:
                     // A non-string Introduced value is skipped as if absent, so it is inherited
                     // from the parent later.
-                    if (kvp.Value is not string string_value)
+                    if (kvp.Value is not string introducedString)
                         continue;
-                    else if (string_value == "n/a")
+                    else if (introducedString == "n/a")
                         return null;
                     else
-                        introduced = string_value;
+                        introduced = introducedString;
                     break;
                 case PFMX.SupportedOSesVocabulary.Deprecated:
                     deprecated = kvp.Value as string;
@@ -148,15 +148,15 @@ public class PFMSupportedOSSerialization
     {
         var introducedKey = PFMSupportedOSesSerialization.ProfileCreatorMinKey(model);
         var deprecatedKey = PFMSupportedOSesSerialization.ProfileCreatorDeprecationKey(model);
-        var removedKey = PFMSupportedOSesSerialization.ProfileCreatorMaxKey(model);
+        var maxKey = PFMSupportedOSesSerialization.ProfileCreatorMaxKey(model);
         
         var introduced = introducedKey is not null ? subkey.Get(introducedKey) as string : null;
         var deprecated = deprecatedKey is not null ? subkey.Get(deprecatedKey) as string : null;
-        var removed = removedKey is not null ? subkey.Get(removedKey) as string : null;
+        var lastAvailable = maxKey is not null ? subkey.Get(maxKey) as string : null;
         
         // The older format stores the last supported version, so Removed is derived as the version
         // that follows it.
-        var lastAvailable = removed is not null ? OSVersionHelper.GetVersionSucceeding(removed, model) : null;
+        var removed = lastAvailable is not null ? OSVersionHelper.GetVersionSucceeding(lastAvailable, model) : null;
         // Supervision is never read for macOS.
         var supervised = model == SupportedOSes.Models.macOS ? (bool?) null : subkey.Get("pfm_supervised") as bool?;
         var requiresDEP = (bool?) null;
@@ -185,10 +185,10 @@ public class PFMSupportedOSSerialization
         // If this subkey states nothing of its own, the parent instance is returned unchanged, so
         // trimming later treats it as identical; with no parent, the listed platform is supported
         // with no limits.
-        return ((introduced is null && deprecated is null && lastAvailable is null && supervised is null && userApprovedMDM is null && multiple is null && deviceChannel is null && userChannel is null) && parent is not null) ? parent : new SupportedOS(
+        return ((introduced is null && deprecated is null && removed is null && supervised is null && userApprovedMDM is null && multiple is null && deviceChannel is null && userChannel is null) && parent is not null) ? parent : new SupportedOS(
             ResolveValueWithParent(introduced, parent?.Introduced),
             ResolveValueWithParent(deprecated, parent?.Deprecated),
-            ResolveValueWithParent(lastAvailable, parent?.Removed),
+            ResolveValueWithParent(removed, parent?.Removed),
             deviceChannel: ResolveValueWithParent(deviceChannel, parent?.DeviceChannel),
             userChannel: ResolveValueWithParent(userChannel, parent?.UserChannel),
             supervised: ResolveValueWithParent(supervised, parent?.Supervised),
