@@ -240,38 +240,38 @@ public class PFMSupportedOSesSerialization
 		var models = new Dictionary<SupportedOSes.Models, SupportedOS>();
 
 		var parentModels = parent?.AllModels ?? [];
-		HashSet<SupportedOSes.Models> planInstanceModels;
+		HashSet<SupportedOSes.Models> applicableModels;
 		if (subkey.Get("pfm_platforms") is List<object> platforms)
 		{
-			planInstanceModels = ModelsFromProfileCreator(platforms);
+			applicableModels = ModelsFromProfileCreator(platforms);
 		}
 		else
 		{
 			// AllModels is a fresh copy, so the removals below leave the parent untouched.
-			planInstanceModels = parentModels;
+			applicableModels = parentModels;
 			if (subkey.Get("pfm_n_platforms") is List<object> excludedPlatforms)
 			{
 				foreach (var excludedModel in ModelsFromProfileCreator(excludedPlatforms))
 				{
-					planInstanceModels.Remove(excludedModel);
+					applicableModels.Remove(excludedModel);
 				}
 			}
 		}
 
-		foreach (var modelPlatformN in planInstanceModels)
+		foreach (var model in applicableModels)
 		{
-			var parentSupportedOS = parent?[modelPlatformN];
-			if (PFMSupportedOSSerialization.DeserializeFromProfileCreator(subkey, modelPlatformN, parentSupportedOS) is { } modelSupportedOS)
+			var parentSupportedOS = parent?[model];
+			if (PFMSupportedOSSerialization.DeserializeFromProfileCreator(subkey, model, parentSupportedOS) is { } modelSupportedOS)
 			{
 				// Keeps the parent's instance when the values match, so equal entries share one
 				// object.
 				if (!modelSupportedOS.Equals(parentSupportedOS))
 				{
-					models[modelPlatformN] = modelSupportedOS;
+					models[model] = modelSupportedOS;
 				}
 				else
 				{
-					models[modelPlatformN] = parentSupportedOS;
+					models[model] = parentSupportedOS;
 				}
 			}
 		}
