@@ -68,8 +68,7 @@ internal class PFMSharedIPadSerialization
             // a lazy sequence over that list.
             IEnumerable<string>? allowedScopes = (pfmFragment.Get("pfmx_allowed_scopes") as List<object>)?.OfType<string>();
 
-            SharedIPad sharedIPad = new (mode, deviceChannel, userChannel, allowedScopes);
-            return sharedIPad;
+            return new SharedIPad(mode, deviceChannel, userChannel, allowedScopes);
         }
 
     #endregion Deserialization

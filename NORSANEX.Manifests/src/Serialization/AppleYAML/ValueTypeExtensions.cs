@@ -11,9 +11,7 @@ public static class ValueTypeExtensions
         // which matches no case and gives null.
         System.Diagnostics.Debug.Assert(!string.IsNullOrEmpty(yamlValue));
 
-        var valueType = YAMLValueAttribute.GetEnumCaseForYAMLValue<ValueType>(yamlValue);
-
-        return valueType;
+        return YAMLValueAttribute.GetEnumCaseForYAMLValue<ValueType>(yamlValue);
     }
 
     public static string? YAMLValue(this ValueType format)
