@@ -21,7 +21,7 @@ namespace NORSANEX.Manifests.Serialization.AppleYAML {
             return type == typeof(ValueType?) || type == typeof(ValueType);
         }
 
-        public object ReadYaml(IParser parser, Type type, ObjectDeserializer e) {
+        public object ReadYaml(IParser parser, Type type, ObjectDeserializer rootDeserializer) {
 
             var scalar = parser.Consume<Scalar>();
 
@@ -36,7 +36,7 @@ namespace NORSANEX.Manifests.Serialization.AppleYAML {
             }
         }
 
-        public void WriteYaml(IEmitter emitter, object value, Type type, ObjectSerializer e) {
+        public void WriteYaml(IEmitter emitter, object value, Type type, ObjectSerializer serializer) {
 
             switch (value) {
 
@@ -405,9 +405,9 @@ namespace NORSANEX.Manifests.Serialization.AppleYAML {
 
                         subkey.Format = format;
 
-                    } else if (yamlPayloadKey.ValueType is ValueType vt) {
+                    } else if (yamlPayloadKey.ValueType is ValueType valueType) {
 
-                        switch (vt) {
+                        switch (valueType) {
 
                         case AppleYAML.ValueType.Email:
 
@@ -467,13 +467,13 @@ namespace NORSANEX.Manifests.Serialization.AppleYAML {
 
                 if (yamlPayloadKey.Range is Range yamlRange) {
 
-                    if (yamlRange.Min is object yamlMin && GetFrameworkObjectFromYAML(yamlMin, subkeyDataType) is object fm) {
+                    if (yamlRange.Min is object yamlMin && GetFrameworkObjectFromYAML(yamlMin, subkeyDataType) is object frameworkMin) {
 
-                        subkey.RangeMin = fm;
+                        subkey.RangeMin = frameworkMin;
                     }
-                    if (yamlRange.Max is object yamlMax && GetFrameworkObjectFromYAML(yamlMax, subkeyDataType) is object fm2) {
+                    if (yamlRange.Max is object yamlMax && GetFrameworkObjectFromYAML(yamlMax, subkeyDataType) is object frameworkMax) {
 
-                        subkey.RangeMax = fm2;
+                        subkey.RangeMax = frameworkMax;
                     }
                 }
             }
