@@ -355,7 +355,7 @@ internal static class PFMSerializer
                 List<string> allowedFileTypes = allowedFileExtensions
                     .Select(extension => extension.GetUTI())
                     .OfType<string>().Distinct()
-                    .OrderBy(platform => platform).ToList();
+                    .OrderBy(uti => uti).ToList();
                 SerializeManifestKey("pfm_allowed_file_types", allowedFileTypes, target);
             }
             

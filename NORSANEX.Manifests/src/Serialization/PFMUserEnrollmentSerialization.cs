@@ -42,8 +42,8 @@ internal static class PFMUserEnrollmentSerialization
     {
         UserEnrollment.Modes? mode = null;
         // A mode string not in the map, including differently cased text, leaves the mode null.
-        if (pfmFragment.TryGetValue(Mode, out var modeObject) && modeObject is string modeString && ModeStringMap.TryGetValue(modeString, out var modeObj))
-            mode = modeObj; 
+        if (pfmFragment.TryGetValue(Mode, out var modeObject) && modeObject is string modeString && ModeStringMap.TryGetValue(modeString, out var mappedMode))
+            mode = mappedMode; 
         var behavior = pfmFragment.Get(Behavior) as string;
         
         return new UserEnrollment(mode, behavior);

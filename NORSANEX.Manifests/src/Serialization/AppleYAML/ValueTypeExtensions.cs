@@ -14,9 +14,9 @@ public static class ValueTypeExtensions
         return YAMLValueAttribute.GetEnumCaseForYAMLValue<ValueType>(yamlValue);
     }
 
-    public static string? YAMLValue(this ValueType format)
+    public static string? YAMLValue(this ValueType valueType)
     {
-        return format.GetAttribute<YAMLValueAttribute>()?.YAMLValue;
+        return valueType.GetAttribute<YAMLValueAttribute>()?.YAMLValue;
     }
 }
 
