@@ -47,7 +47,7 @@ namespace NORSANEX.Manifests.Serialization.Vocabularies {
         internal const string Unique = "pfm_unique";
         internal const string UserApproved = "pfm_user_approved";
         internal const string ValueCopy = "pfm_value_copy";
-        internal const string ValueDecimal_places = "pfm_value_decimal_places";
+        internal const string ValueDecimalPlaces = "pfm_value_decimal_places";
         internal const string ValueImportProcessor = "pfm_value_import_processor";
         internal const string ValueInfoProcessor = "pfm_value_info_processor";
         internal const string ValueInverted = "pfm_value_inverted";
@@ -130,7 +130,7 @@ namespace NORSANEX.Manifests.Serialization.Vocabularies {
             TypeInput,
             UserApproved,
             ValueCopy,
-            ValueDecimal_places,
+            ValueDecimalPlaces,
             ValueImportProcessor,
             ValueInfoProcessor,
             ValueInverted,
