@@ -1,4 +1,3 @@
-using NORSANEX.Manifests.Serialization;
 using System;
 using YamlDotNet.Serialization;
 using YamlDotNet.Serialization.NamingConventions;
