@@ -128,11 +128,11 @@ internal static class PFMSerializer
 
             if (sourceInstance.SupportedOSes is { } supportedOSes)
             {
-                Dictionary<string, object>? existingSerializedAsProfileCreator = 
+                Dictionary<string, object>? serializedAsProfileCreator = 
                     PFMSupportedOSesSerialization.SerializeToProfileCreator(supportedOSes, manifest?.SupportedOSes);
-                if (existingSerializedAsProfileCreator != null)
+                if (serializedAsProfileCreator != null)
                 {
-                    foreach (KeyValuePair<string, object> subitem in existingSerializedAsProfileCreator)
+                    foreach (KeyValuePair<string, object> subitem in serializedAsProfileCreator)
                     {
                         // The keys returned by the OS serializer are assigned by index. This
                         // overwrites any same-named key already present, unlike
